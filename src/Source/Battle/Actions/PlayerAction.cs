@@ -1,0 +1,246 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using FEXNA_Library;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Boss_Fighter;
+
+class InputSequence {
+    static readonly Dictionary<Buttons, Buttons[]> button_contradictions = new Dictionary<Buttons, Buttons[]>() {
+        { Buttons.Down, new Buttons[] { Buttons.Left, Buttons.Right }},
+        { Buttons.Right, new Buttons[] { Buttons.Down, Buttons.Up }},
+        { Buttons.Left, new Buttons[] { Buttons.Down, Buttons.Up }},
+        { Buttons.Up, new Buttons[] { Buttons.Left, Buttons.Right }},
+    };
+    protected string Name;
+    protected InputEvent[] Steps;
+    protected int Length;
+    public InputSequence(string name, InputEvent[] steps, int length) {
+        this.Name = name;
+        this.Steps = steps;
+        this.Length = Math.Max(1, length);
+    }
+    public string GetName() {
+        return Name;
+    }
+    public InputEvent[] GetSteps() {
+        return Steps;
+    }
+    public int GetLength() {
+        return Length;
+    }
+    // Returns -1 if the input fails
+    // Otherwise returns the index of the first input not yet matched
+    public int ResolveInput(int step, int input_combo_index, float time, bool is_moving_backwards, InputState input) {
+        if (time >= Steps[step].GetTimeLimit()) {
+            return -1;
+        }
+        if (input_combo_index >= Steps[step].GetInputText().Length) {
+            return input_combo_index;
+        }
+
+        string text = Steps[step].GetInputText()[input_combo_index] ?? String.Empty;
+        bool success = true;
+        List<Buttons> all_buttons = new List<Buttons>();
+        List<Buttons> buttons = new List<Buttons>();
+        string[] parts = text.Split('+');
+        bool friendly = false;
+        for (int i = 0; i < parts.Length; i++) {
+            bool ignore_contradictions = false, hold = false, enemy = false;
+            int buffer_threshold = 0;
+            while (ParseModifiers(ref parts[i], ref ignore_contradictions, ref hold, ref enemy, ref friendly, ref buffer_threshold)) {
+            }
+            buttons.Clear();
+            AppendButtons(buttons, input, ignore_contradictions, hold, enemy, is_moving_backwards, parts[i], ref success);
+            if (success) {
+                foreach (Buttons b in buttons) {
+                    success &= input.CheckButtonDamp(b) >= buffer_threshold;
+                    if (!success) {
+                        break;
+                    }
+                }
+            }
+            all_buttons.AddRange(buttons);
+            if (!success) {
+                break;
+            }
+        }
+        if (all_buttons.Count == 0 || (friendly && input.CheckButton(all_buttons))) {
+            return -1;
+        }
+        if (success) {
+            return ResolveInput(step, input_combo_index + 1, time, is_moving_backwards, input);
+        } else {
+            return input_combo_index;
+        }
+    }
+    // Returns true to do it again
+    protected bool ParseModifiers(ref string s, ref bool ignore_contradictions, ref bool hold, ref bool enemy, ref bool friendly, ref int thresh) {
+        if (s.Length == 0) {
+            return false;
+        }
+        // Ignore contradictions
+        if (s[0] == '$') {
+            ignore_contradictions = true;
+            s = s.Substring(1, s.Length - 1);
+            return true;
+        }
+        // Hold
+        if (s[0] == '/') {
+            hold = true;
+            s = s.Substring(1, s.Length - 1);
+            return true;
+        }
+        // Enemy
+        if (s[0] == '~') {
+            enemy = true;
+            s = s.Substring(1, s.Length - 1);
+            return true;
+        }
+        // Friendly
+        if (s[0] == '>') {
+            friendly = true;
+            s = s.Substring(1, s.Length - 1);
+            return true;
+        }
+        return false;
+    }
+    protected void AppendButtons(List<Buttons> buttons, InputState input, bool ignore_contradictions, bool hold, bool enemy, bool is_moving_backwards, string text, ref bool success) {
+        switch (text) {
+            case "D": {
+                buttons.Add(Buttons.Down);
+                success &= IsButtonPressed(Buttons.Down, input, ignore_contradictions, hold, enemy);
+                break; }
+            case "L": {
+                buttons.Add(Buttons.Left);
+                success &= IsButtonPressed(Buttons.Left, input, ignore_contradictions, hold, enemy);
+                break; }
+            case "R": {
+                buttons.Add(Buttons.Right);
+                success &= IsButtonPressed(Buttons.Right, input, ignore_contradictions, hold, enemy);
+                break; }
+            case "U": {
+                buttons.Add(Buttons.Up);
+                success &= IsButtonPressed(Buttons.Up, input, ignore_contradictions, hold, enemy);
+                break; }
+            case "DL": {
+                buttons.Add(Buttons.Down); buttons.Add(Buttons.Left);
+                success &= IsChordPressed(Buttons.Down, Buttons.Left, input, hold, enemy);
+                break; }
+            case "DR": {
+                buttons.Add(Buttons.Down); buttons.Add(Buttons.Right);
+                success &= IsChordPressed(Buttons.Down, Buttons.Right, input, hold, enemy);
+                break; }
+            case "UL": {
+                buttons.Add(Buttons.Up); buttons.Add(Buttons.Left);
+                success &= IsChordPressed(Buttons.Up, Buttons.Left, input, hold, enemy);
+                break; }
+            case "UR": {
+                buttons.Add(Buttons.Up); buttons.Add(Buttons.Right);
+                success &= IsChordPressed(Buttons.Up, Buttons.Right, input, hold, enemy);
+                break; }
+            case "F": {
+                buttons.Add(is_moving_backwards ? Buttons.Left : Buttons.Right);
+                success &= IsButtonPressed(is_moving_backwards ? Buttons.Left : Buttons.Right, input, ignore_contradictions, hold, enemy);
+                break; }
+            case "B": {
+                buttons.Add(!is_moving_backwards ? Buttons.Left : Buttons.Right);
+                success &= IsButtonPressed(!is_moving_backwards ? Buttons.Left : Buttons.Right, input, ignore_contradictions, hold, enemy);
+                break; }
+            case "DF": {
+                buttons.Add(Buttons.Down); buttons.Add(is_moving_backwards ? Buttons.Left : Buttons.Right);
+                success &= IsChordPressed(Buttons.Down, is_moving_backwards ? Buttons.Left : Buttons.Right, input, hold, enemy);
+                break; }
+            case "DB": {
+                buttons.Add(Buttons.Down); buttons.Add(!is_moving_backwards ? Buttons.Left : Buttons.Right);
+                success &= IsChordPressed(Buttons.Down, !is_moving_backwards ? Buttons.Left : Buttons.Right, input, hold, enemy);
+                break; }
+            case "UF": {
+                buttons.Add(Buttons.Up); buttons.Add(is_moving_backwards ? Buttons.Left : Buttons.Right);
+                success &= IsChordPressed(Buttons.Up, is_moving_backwards ? Buttons.Left : Buttons.Right, input, hold, enemy);
+                break; }
+            case "UB": {
+                buttons.Add(Buttons.Up); buttons.Add(!is_moving_backwards ? Buttons.Left : Buttons.Right);
+                success &= IsChordPressed(Buttons.Up, !is_moving_backwards ? Buttons.Left : Buttons.Right, input, hold, enemy);
+                break; }
+            case "Atk": {
+                buttons.Add(Buttons.Basic_Attack);
+                success &= hold ? input.CheckButton(Buttons.Basic_Attack) :
+                    enemy ? input.CheckEnemyButton(Buttons.Basic_Attack) :
+                    input.CheckButtonPress(Buttons.Basic_Attack); break; }
+            case "Mob": {
+                buttons.Add(Buttons.Mobility);
+                success &= hold ? input.CheckButton(Buttons.Mobility) :
+                    enemy ? input.CheckEnemyButton(Buttons.Mobility) :
+                    input.CheckButtonPress(Buttons.Mobility); break; }
+            case "Tac": {
+                buttons.Add(Buttons.Tactical);
+                success &= hold ? input.CheckButton(Buttons.Tactical) :
+                    enemy ? input.CheckEnemyButton(Buttons.Tactical) :
+                    input.CheckButtonPress(Buttons.Tactical); break; }
+            case "Jmp": {
+                buttons.Add(Buttons.Jump);
+                success &= hold ? input.CheckButton(Buttons.Jump) :
+                    enemy ? input.CheckEnemyButton(Buttons.Jump) :
+                    input.CheckButtonPress(Buttons.Jump); break; }
+            case "Grd": {
+                buttons.Add(Buttons.Guard);
+                success &= hold ? input.CheckButton(Buttons.Guard) :
+                    enemy ? input.CheckEnemyButton(Buttons.Guard) :
+                    input.CheckButtonPress(Buttons.Guard); break; }
+            case "Tnt": {
+                buttons.Add(Buttons.Taunt);
+                success &= hold ? input.CheckButton(Buttons.Taunt) :
+                    enemy ? input.CheckEnemyButton(Buttons.Taunt) :
+                    input.CheckButtonPress(Buttons.Taunt); break; }
+        }
+    }
+    protected bool IsButtonPressed(Buttons button, InputState input, bool ignore_contradictions, bool hold, bool enemy) {
+        if (ignore_contradictions) {
+            if (hold) {
+                return input.CheckButton(button);
+            } else if (enemy) {
+                return input.CheckEnemyButton(button);
+            }
+            return input.CheckButtonPress(button);
+        }
+        if (hold) {
+            return input.CheckButton(button) &&
+                !input.CheckButton(button_contradictions[button][0]) &&
+                !input.CheckButton(button_contradictions[button][1]);
+        } else if (enemy) {
+            return (input.CheckEnemyButton(button) &&
+                !input.CheckButton(button_contradictions[button][0]) &&
+                !input.CheckButton(button_contradictions[button][1])) ||
+                (input.CheckButton(button) &&
+                ((input.CheckButtonPress(button_contradictions[button][0]) && !input.CheckButton(button_contradictions[button][1])) ||
+                (!input.CheckButton(button_contradictions[button][0]) && input.CheckButtonPress(button_contradictions[button][1]))));
+        }
+        return (input.CheckButtonPress(button) &&
+            !input.CheckButton(button_contradictions[button][0]) &&
+            !input.CheckButton(button_contradictions[button][1])) ||
+            (input.CheckButton(button) &&
+            ((input.CheckEnemyButton(button_contradictions[button][0]) && !input.CheckButton(button_contradictions[button][1])) ||
+            (!input.CheckButton(button_contradictions[button][0]) && input.CheckEnemyButton(button_contradictions[button][1]))));
+    }
+    protected bool IsChordPressed(Buttons button, Buttons button2, InputState input, bool hold, bool enemy) {
+        if (hold) {
+            return input.CheckButton(button) && input.CheckButton(button2);
+        }
+        if (enemy) {
+            if ((input.CheckEnemyButton(button) && input.CheckEnemyButton(button2)) ||
+                (input.CheckEnemyButton(button) && input.CheckButton(button2)) ||
+                (input.CheckButton(button) && input.CheckEnemyButton(button2))) {
+                return true;
+            }
+            return false;
+        }
+        if ((input.CheckButtonPress(button) && input.CheckButtonPress(button2)) ||
+            (input.CheckButtonPress(button) && input.CheckButton(button2)) ||
+            (input.CheckButton(button) && input.CheckButtonPress(button2))) {
+            return true;
+        }
+        return false;
+    }
+}

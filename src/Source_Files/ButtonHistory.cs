@@ -1,0 +1,156 @@
+using System;
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Content;
+using Boss_Fighter;
+
+internal sealed class ButtonHistory
+{
+    private List<YetiLibrary.Button_Icon>[] input_queue = new List<YetiLibrary.Button_Icon>[30];
+
+    public ButtonHistory()
+    {
+        for (int i = 0; i < 30; i++)
+        {
+            input_queue[i] = new List<YetiLibrary.Button_Icon>();
+        }
+    }
+    public ButtonHistory(ButtonHistory clone)
+    {
+        Array.Copy(clone.input_queue, input_queue, 30);
+    }
+    public void RecordInputs(InputState state)
+    {
+        List<YetiLibrary.Button_Icon> new_inputs = new List<YetiLibrary.Button_Icon>();
+        foreach (Training_Inputs current_training_input in
+            YetiLibrary.Enum_Values.GetEnumValues(typeof(Training_Inputs)))
+        {
+            Training_Inputs global_var = (Training_Inputs)current_training_input;
+            bool add_input = false;
+            switch ((Training_Inputs)current_training_input)
+            {
+                case Training_Inputs.Down:
+                    if ((state.uc(Buttons.Down) && !state.ub(Buttons.Left) && !state.ub(Buttons.Right)) ||
+                        (state.ub(Buttons.Down) && ((state.ud(Buttons.Left) && !state.ub(Buttons.Right))
+                    || (!state.ub(Buttons.Left) && state.ud(Buttons.Right)))))
+                    {
+                        add_input = true;
+                    }
+                    break;
+                case Training_Inputs.DownLeft:
+                    if ((state.uc(Buttons.Down) && state.ub(Buttons.Left)) ||
+                        (state.ub(Buttons.Down) && state.uc(Buttons.Left)))
+                    {
+                        add_input = true;
+                    }
+                    break;
+                case Training_Inputs.Left:
+                    if ((state.uc(Buttons.Left) && !state.ub(Buttons.Down) && !state.ub(Buttons.Up)) ||
+                        (state.ub(Buttons.Left) && ((state.ud(Buttons.Down) && !state.ub(Buttons.Up))
+                    || (!state.ub(Buttons.Down) && state.ud(Buttons.Up)))))
+                    {
+                        add_input = true;
+                    }
+                    break;
+                case Training_Inputs.UpLeft:
+                    if ((state.uc(Buttons.Up) && state.ub(Buttons.Left)) ||
+                        (state.ub(Buttons.Up) && state.uc(Buttons.Left)))
+                    {
+                        add_input = true;
+                    }
+                    break;
+                case Training_Inputs.Up:
+                    if ((state.uc(Buttons.Up) && !state.ub(Buttons.Left) && !state.ub(Buttons.Right)) ||
+                        (state.ub(Buttons.Up) && ((state.ud(Buttons.Left) && !state.ub(Buttons.Right))
+                    || (!state.ub(Buttons.Left) && state.ud(Buttons.Right)))))
+                    {
+                        add_input = true;
+                    }
+                    break;
+                case Training_Inputs.UpRight:
+                    if ((state.uc(Buttons.Up) && state.ub(Buttons.Right)) ||
+                        (state.ub(Buttons.Up) && state.uc(Buttons.Right)))
+                    {
+                        add_input = true;
+                    }
+                    break;
+                case Training_Inputs.Right:
+                    if ((state.uc(Buttons.Right) && !state.ub(Buttons.Down) && !state.ub(Buttons.Up)) ||
+                        (state.ub(Buttons.Right) && ((state.ud(Buttons.Down) && !state.ub(Buttons.Up))
+                    || (!state.ub(Buttons.Down) && state.ud(Buttons.Up)))))
+                    {
+                        add_input = true;
+                    }
+                    break;
+                case Training_Inputs.DownRight:
+                    if ((state.uc(Buttons.Down) && state.ub(Buttons.Right)) ||
+                        (state.ub(Buttons.Down) && state.uc(Buttons.Right)))
+                    {
+                        add_input = true;
+                    }
+                    break;
+                case Training_Inputs.Light:
+                    if (state.uc(Buttons.Basic_Attack)) {
+                        add_input = true;
+                    }
+                    break;
+                case Training_Inputs.Medium:
+                    if (state.uc(Buttons.Mobility)) {
+                        add_input = true;
+                    }
+                    break;
+                case Training_Inputs.Heavy:
+                    if (state.uc(Buttons.Tactical)) {
+                        add_input = true;
+                    }
+                    break;
+                case Training_Inputs.Guard:
+                    if (state.uc(Buttons.Guard)) {
+                        add_input = true;
+                    }
+                    break;
+                case Training_Inputs.Taunt:
+                    if (state.uc(Buttons.Taunt)) {
+                        add_input = true;
+                    }
+                    break;
+            }
+
+            if (add_input) {
+                new_inputs.Add(new YetiLibrary.Button_Icon((int)global_var,
+                ContentHolder.jk.Load<Texture2D>("Menu/Battle_UI/training_input_icons")));
+                new_inputs[new_inputs.Count - 1].loc = new Vector2(464,
+                    270 - (new_inputs.Count + 1) * 16);
+            }
+        }
+        if (new_inputs.Count > 0)
+        {
+            ShiftHistory();
+            input_queue[0] = new_inputs;
+        }
+    }
+
+    protected void ShiftHistory()
+    {
+        for (int i = 29; i > 0; i--)
+        {
+            input_queue[i] = input_queue[i - 1];
+            foreach (YetiLibrary.Button_Icon temp_input_icon in input_queue[i])
+            {
+                temp_input_icon.loc -= new Vector2(16, 0);
+            }
+        }
+    }
+
+    public void DrawHistory(SpriteBatch sprite_batch)
+    {
+        foreach (List<YetiLibrary.Button_Icon> temp_input_group in input_queue)
+        {
+            foreach (YetiLibrary.Button_Icon temp_input_icon in temp_input_group)
+            {
+                temp_input_icon.draw(sprite_batch);
+            }
+        }
+    }
+}

@@ -1,0 +1,307 @@
+using Microsoft.Xna.Framework;
+using System;
+using System.Collections.Generic;
+using Boss_Fighter;
+using YetiLibrary;
+
+internal sealed partial class BossAttacks : FighterBase
+{
+    private int guardFrames;
+
+    public BossAttacks(Vector2 position, bool facing_right)
+    {
+        State = FighterState.stand_n;
+        Position = position;
+        this.SetFacingRight(facing_right);
+        this.AddCoroutine(this.Idle());
+    }
+
+    protected override float AnimationSpeed { get { return .7f; } }
+
+    protected override int power_cooldown_frames    { get { return 150; } }
+    protected override int mobility_cooldown_frames { get { return 90; } }
+    protected override int ult_cooldown_frames      { get { return 300; } }
+    protected override float fall_acceleration { get { return 2.5f; } }
+    protected override float dash_speed        { get { return 2.5f; } }
+    protected override float frict_factor      { get { return .75f; } }
+
+    public override void Update()
+    {
+        if (guardFrames > 0)
+            guardFrames--;
+        base.Update();
+    }
+    
+    private bool HasNearbyTarget()
+    {
+        if (guardFrames == 0) {
+            Vector2[][] idle_box = this.ToPolygons(new Rectangle[] {
+                new Rectangle(-8, -2, 16, 4) });
+            bool target = false;
+            foreach (Entity other in Entity.EntityList) {
+                if (other is Actor && this.AnyPolygonOverlaps(idle_box, other.GetBodyPolygons())) {
+                    target = true;
+                    break;
+                }
+            }
+            if (target)
+                return true;
+        }
+        return false;
+    }
+    private bool TryStartAction(bool on_ground, bool not_on_floor)
+    {
+        if (TryGroundedSpecial())
+        {
+            return true;
+        }
+        else if (Input.check_press(Buttons.Basic_Attack))
+        {
+            this.AddCoroutine(this.CreateBasicAttack());
+            ActionTaken = true;
+            return true;
+        }
+        else if (Input.check_press(Buttons.Jump))
+        {
+            this.AddCoroutine(this.Jump());
+            ActionTaken = true;
+            return true;
+        }
+        else
+        {
+            if (not_on_floor)
+            {
+                if (!Input.check(Buttons.Right) && !Input.check(Buttons.Left))
+                {
+                    this.AddCoroutine(this.Idle());
+                    return true;
+                }
+            }
+            else if (on_ground)
+            {
+                if (Input.check(Buttons.Right) || Input.check(Buttons.Left))
+                {
+                    this.AddCoroutine(this.Walk());
+                    return true;
+                }
+            }
+        }
+        return false;
+    }
+    private bool TryAerialAction()
+    {
+        if (Input.check_press(Buttons.Jump) && HasNearbyTarget())
+        {
+            this.AddCoroutine(this.CreateJumpStrike());
+            ActionTaken = true;
+        }
+        else if (TryGroundAction())
+            return true;
+        else if (Input.check_press(Buttons.Basic_Attack))
+        {
+            FlashTimer = 0;
+            this.AddCoroutine(this.CreateAerialBasicAttack());
+            ActionTaken = true;
+        }
+        else
+        {
+            return false;
+        }
+        return true;
+    }
+    private bool TryGroundedSpecial()
+    {
+        if (MobilityReady() && Input.check_press(Buttons.Mobility))
+        {
+            StartMobilityCooldown();
+            this.AddCoroutine(CreateMobilityDash());
+            ActionTaken = true;
+        }
+        else if (UltReady() && Input.check_press(Buttons.Ult))
+        {
+            FlashTimer = 0;
+            StartUltCooldown();
+            this.AddCoroutine(CreateUltimate());
+            ActionTaken = true;
+        }
+        else if (TacticalReady() && Input.check_press(Buttons.Tactical))
+        {
+            FlashTimer = 0;
+            StartTacticalCooldown();
+            this.AddCoroutine(CreateTacticalGround());
+            ActionTaken = true;
+        }
+        else
+            return false;
+        return true;
+    }
+    private bool TryGroundAction()
+    {
+        if (MobilityReady() && Input.check_press(Buttons.Mobility) && 
+            !IsGrounded())
+        {
+            StartMobilityCooldown();
+            this.AddCoroutine(CreateAirMobility());
+            ActionTaken = true;
+        }
+        else if (UltReady() && Input.check_press(Buttons.Ult))
+        {
+            FlashTimer = 0;
+            StartUltCooldown();
+            this.AddCoroutine(CreateAirUltimate());
+            ActionTaken = true;
+        }
+        else if (TacticalReady() && Input.check_press(Buttons.Tactical))
+        {
+            FlashTimer = 0;
+            StartTacticalCooldown();
+            this.AddCoroutine(CreateTacticalAir());
+            ActionTaken = true;
+        }
+        else
+        {
+            return false;
+        }
+        return true;
+    }
+
+    // --- Action Scripts ---
+    protected override IEnumerable<int> Idle()
+    {
+        IdleRoutine routine = new IdleRoutine(-2);
+        routine.boss = this;
+        return routine;
+    }
+    protected override IEnumerable<int> Walk()
+    {
+        SidestepAttack routine = new SidestepAttack(-2);
+        routine.boss = this;
+        return routine;
+    }
+    protected override IEnumerable<int> Jump()
+    {
+        JumpRoutine routine = new JumpRoutine(-2);
+        routine.boss = this;
+        return routine;
+    }
+    protected override IEnumerable<int> Stun()
+    {
+        JumpArcAttack routine = new JumpArcAttack(-2);
+        routine.boss = this;
+        return routine;
+    }
+    protected override IEnumerable<int> GroundHit()
+    {
+        JumpAttack routine = new JumpAttack(-2);
+        routine.boss = this;
+        return routine;
+    }
+    protected override IEnumerable<int> Launched()
+    {
+        DiveAttack routine = new DiveAttack(-2);
+        routine.boss = this;
+        return routine;
+    }
+    protected override IEnumerable<int> HitStun()
+    {
+        LandingAttack routine = new LandingAttack(-2);
+        routine.boss = this;
+        return routine;
+    }
+    protected override IEnumerable<int> Evade()
+    {
+        CrouchAttack routine = new CrouchAttack(-2);
+        routine.boss = this;
+        return routine;
+    }
+    protected override IEnumerable<int> Flinch()
+    {
+        FinisherAttack routine = new FinisherAttack(-2);
+        routine.boss = this;
+        return routine;
+    }
+    protected IEnumerable<int> CreateJumpStrike()
+    {
+       JumpStrikeRoutine routine = new JumpStrikeRoutine(-2);
+       routine.boss = this;
+       return routine;
+    }
+    private IEnumerable<int> CreateBasicAttack()
+    {
+       BasicAttackRoutine routine = new BasicAttackRoutine(-2);
+       routine.boss = this;
+       return routine;
+    }
+    private IEnumerable<int> CreateAerialBasicAttack()
+    {
+       AerialBasicRoutine routine = new AerialBasicRoutine(-2);
+       routine.boss = this;
+       return routine;
+    }
+    private IEnumerable<int> CreateSpecialAttack()
+    {
+       SpecialAttackRoutine routine = new SpecialAttackRoutine(-2);
+       routine.boss = this;
+       return routine;
+    }
+    private IEnumerable<int> CreateTacticalGround()
+    {
+        RecoverAttack routine = new RecoverAttack(-2);
+        routine.boss = this;
+        return routine;
+    }
+    private IEnumerable<int> CreateTacticalAir()
+    {
+        RecoverGroundAttack routine = new RecoverGroundAttack(-2);
+        routine.boss = this;
+        return routine;
+    }
+    private IEnumerable<int> CreateGuard()
+    {
+        GuardRoutine routine = new GuardRoutine(-2);
+        routine.boss = this;
+        return routine;
+    }
+    private IEnumerable<int> CreateMobilityDash()
+    {
+        LowKickAttack routine = new LowKickAttack(-2);
+        routine.boss = this;
+        return routine;
+    }
+    private IEnumerable<int> CreateAirMobility()
+    {
+        AirMobilityRoutine routine = new AirMobilityRoutine(-2);
+        routine.boss = this;
+        return routine;
+    }
+    private IEnumerable<int> CreateUltimate()
+    {
+        UltimateAttack routine = new UltimateAttack(-2);
+        routine.boss = this;
+        return routine;
+    }
+    private IEnumerable<int> CreateRecover()
+    {
+        RecoverRoutine routine = new RecoverRoutine(-2);
+        routine.boss = this;
+        return routine;
+    }
+    private IEnumerable<int> CreateShield()
+    {
+        BurstAttack routine = new BurstAttack(-2);
+        routine.boss = this;
+        return routine;
+    }
+    private IEnumerable<int> CreateHit()
+    {
+        ComboAttack routine = new ComboAttack(-2);
+        routine.boss = this;
+        return routine;
+    }
+    private IEnumerable<int> CreateAirUltimate()
+    {
+        AirUltimateRoutine routine = new AirUltimateRoutine(-2);
+        routine.boss = this;
+        return routine;
+    }
+}
