@@ -24,7 +24,7 @@ internal sealed class ButtonHistory
     {
         List<YetiLibrary.Button_Icon> new_inputs = new List<YetiLibrary.Button_Icon>();
         foreach (Training_Inputs current_training_input in
-            YetiLibrary.Enum_Values.GetEnumValues(typeof(Training_Inputs)))
+            EnumHelper.GetEnumValues(typeof(Training_Inputs)))
         {
             Training_Inputs global_var = (Training_Inputs)current_training_input;
             bool add_input = false;

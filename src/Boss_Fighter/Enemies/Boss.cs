@@ -207,7 +207,7 @@ internal sealed partial class Boss : Actor
     private IEnumerable<int> ArmoredAheadFallbackIterator()
     {
         Renderer = new AnimationModifierTracker(GetSpriteId() + 11);
-        FighterBase target = Entity.EntityList.First(IsArmoredTarget) as FighterBase;
+        FighterBase target = Entity.EntityList.First(IsFighter) as FighterBase;
         while (true)
         {
             while (IsLocked())

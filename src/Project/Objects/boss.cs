@@ -52,7 +52,7 @@ internal sealed partial class BossAttacks : FighterBase {
                 HitBoxes = BodyBoxes;
             }
             FlashTimer = 1;
-            Displacement.X *= AnimationSpeed();
+            Displacement.X *= AnimationSpeed;
             TryLand();
             yield return 0;
         }
@@ -142,7 +142,7 @@ internal sealed partial class BossAttacks : FighterBase {
                     StunTimer--;
             }
             if (TryLand()) {
-                AddCoroutine(Landing());
+                AddCoroutine(LandingAttack());
                 yield break;
             }
             yield return 0;
@@ -359,7 +359,7 @@ internal sealed partial class BossAttacks : FighterBase {
                 HitBoxes = BodyBoxes;
             }
             FlashTimer = 1;
-            Displacement.X *= AnimationSpeed();
+            Displacement.X *= AnimationSpeed;
             TryLand();
             yield return 0;
         }

@@ -168,140 +168,94 @@ internal sealed partial class BossAttacks : FighterBase
     // --- Action Scripts ---
     protected override IEnumerable<int> Idle()
     {
-        IdleRoutine routine = new IdleRoutine(-2);
-        routine.boss = this;
-        return routine;
+        return IdleRoutine();
     }
     protected override IEnumerable<int> Walk()
     {
-        SidestepAttack routine = new SidestepAttack(-2);
-        routine.boss = this;
-        return routine;
+        return SidestepAttack();
     }
     protected override IEnumerable<int> Jump()
     {
-        JumpRoutine routine = new JumpRoutine(-2);
-        routine.boss = this;
-        return routine;
+        return JumpRoutine();
     }
     protected override IEnumerable<int> Stun()
     {
-        JumpArcAttack routine = new JumpArcAttack(-2);
-        routine.boss = this;
-        return routine;
+        return JumpArcAttack();
     }
     protected override IEnumerable<int> GroundHit()
     {
-        JumpAttack routine = new JumpAttack(-2);
-        routine.boss = this;
-        return routine;
+        return JumpAttack();
     }
     protected override IEnumerable<int> Launched()
     {
-        DiveAttack routine = new DiveAttack(-2);
-        routine.boss = this;
-        return routine;
+        return DiveAttack();
     }
     protected override IEnumerable<int> HitStun()
     {
-        LandingAttack routine = new LandingAttack(-2);
-        routine.boss = this;
-        return routine;
+        return LandingAttack();
     }
     protected override IEnumerable<int> Evade()
     {
-        CrouchAttack routine = new CrouchAttack(-2);
-        routine.boss = this;
-        return routine;
+        return CrouchAttack();
     }
     protected override IEnumerable<int> Flinch()
     {
-        FinisherAttack routine = new FinisherAttack(-2);
-        routine.boss = this;
-        return routine;
+        return FinisherAttack();
     }
     protected IEnumerable<int> CreateJumpStrike()
     {
-       JumpStrikeRoutine routine = new JumpStrikeRoutine(-2);
-       routine.boss = this;
-       return routine;
+       return JumpStrikeRoutine();
     }
     private IEnumerable<int> CreateBasicAttack()
     {
-       BasicAttackRoutine routine = new BasicAttackRoutine(-2);
-       routine.boss = this;
-       return routine;
+       return BasicAttackRoutine();
     }
     private IEnumerable<int> CreateAerialBasicAttack()
     {
-       AerialBasicRoutine routine = new AerialBasicRoutine(-2);
-       routine.boss = this;
-       return routine;
+       return AerialBasicRoutine();
     }
     private IEnumerable<int> CreateSpecialAttack()
     {
-       SpecialAttackRoutine routine = new SpecialAttackRoutine(-2);
-       routine.boss = this;
-       return routine;
+       return SpecialAttackRoutine();
     }
     private IEnumerable<int> CreateTacticalGround()
     {
-        RecoverAttack routine = new RecoverAttack(-2);
-        routine.boss = this;
-        return routine;
+        return RecoverAttack();
     }
     private IEnumerable<int> CreateTacticalAir()
     {
-        RecoverGroundAttack routine = new RecoverGroundAttack(-2);
-        routine.boss = this;
-        return routine;
+        return RecoverGroundAttack();
     }
     private IEnumerable<int> CreateGuard()
     {
-        GuardRoutine routine = new GuardRoutine(-2);
-        routine.boss = this;
-        return routine;
+        return GuardRoutine();
     }
     private IEnumerable<int> CreateMobilityDash()
     {
-        LowKickAttack routine = new LowKickAttack(-2);
-        routine.boss = this;
-        return routine;
+        return LowKickAttack();
     }
     private IEnumerable<int> CreateAirMobility()
     {
-        AirMobilityRoutine routine = new AirMobilityRoutine(-2);
-        routine.boss = this;
-        return routine;
+        return AirMobilityRoutine();
     }
     private IEnumerable<int> CreateUltimate()
     {
-        UltimateAttack routine = new UltimateAttack(-2);
-        routine.boss = this;
-        return routine;
+        return UltimateAttack();
     }
     private IEnumerable<int> CreateRecover()
     {
-        RecoverRoutine routine = new RecoverRoutine(-2);
-        routine.boss = this;
-        return routine;
+        return RecoverRoutine();
     }
     private IEnumerable<int> CreateShield()
     {
-        BurstAttack routine = new BurstAttack(-2);
-        routine.boss = this;
-        return routine;
+        return BurstAttack();
     }
     private IEnumerable<int> CreateHit()
     {
-        ComboAttack routine = new ComboAttack(-2);
-        routine.boss = this;
-        return routine;
+        return ComboAttack();
     }
     private IEnumerable<int> CreateAirUltimate()
     {
-        AirUltimateRoutine routine = new AirUltimateRoutine(-2);
-        routine.boss = this;
-        return routine;
+        return AirUltimateRoutine();
     }
 }

@@ -19,6 +19,12 @@ internal abstract class FighterBase : Entity
     protected int TacticalCooldown, MobilityCooldown, UltCooldown;
 
     protected abstract float AnimationSpeed { get; }
+    protected abstract int power_cooldown_frames { get; }
+    protected abstract int mobility_cooldown_frames { get; }
+    protected abstract int ult_cooldown_frames { get; }
+    protected abstract float fall_acceleration { get; }
+    protected abstract float dash_speed { get; }
+    protected abstract float frict_factor { get; }
     protected abstract IEnumerable<int> Idle();
     protected abstract IEnumerable<int> Walk();
     protected abstract IEnumerable<int> Jump();
@@ -35,13 +41,16 @@ internal abstract class FighterBase : Entity
         this.SetMaxHealth(health);
         LoadPalette();
     }
-    protected override string DisplayName { get { return StateName(State); } }
+    protected override string DisplayName() { return StateName(State); }
     public int TacticalSeconds() { return TacticalCooldown / 60; }
     public int MobilitySeconds() { return MobilityCooldown / 60; }
     public int UltSeconds() { return UltCooldown / 60; }
     public bool TacticalReady() { return TacticalCooldown <= 0; }
     public bool MobilityReady() { return MobilityCooldown <= 0; }
     public bool UltReady() { return UltCooldown <= 0; }
+    protected float Friction() { return frict_factor; }
+    protected float WalkSpeed() { return dash_speed; }
+    protected float JumpSpeed() { return fall_acceleration; }
     internal static string StateName(FighterState s) {
         switch (s) {
         case FighterState.stand_n:

@@ -49,6 +49,9 @@ sealed class TimelineRecorder
 
     public TimelineRecorder()
     {
+        counterLabel = new Text_Sprite();
+        counterLabel.texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626429753));
+        counterLabel.Font = ResourceLookup.Get(-1626429813);
         Initialize();
     }
 

@@ -87,6 +87,16 @@ class ModeBase
 
     public virtual bool Update(float time) { return true; }
 
+    // A scene shows once it has run a frame
+    public virtual void update_bg()
+    {
+        isVisible = true;
+    }
+    protected virtual void RefreshHud()
+    {
+        isVisible = true;
+    }
+
     public virtual void OnExit()
     {
     }

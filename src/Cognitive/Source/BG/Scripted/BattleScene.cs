@@ -18,6 +18,7 @@ sealed class BattleScene : ModeBase
     protected InputState[] Lanes;
     HealthBar player_bar;
     HealthBar boss_bar;
+    ButtonHistory history = new ButtonHistory();
     BossPresentation presentation;
     protected bool ShowOverlay;
     List<Entity> entities = new List<Entity>();
@@ -125,6 +126,7 @@ sealed class BattleScene : ModeBase
     protected void ApplyLanes(InputState[] lanes)
     {
         player.SetInput(lanes[0]);
+        history.RecordInputs(lanes[0]);
     }
     protected void AdvanceState()
     {
@@ -283,6 +285,7 @@ sealed class BattleScene : ModeBase
             unSp.draw(spriteBatch);
         foreach (Text_Sprite unSp in Labels)
             unSp.draw(spriteBatch);
+        history.DrawHistory(spriteBatch);
         if (fadeFrames > 0)
             spriteBatch.Draw(ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626430177)), new Vector2(0, 0),
                 new Rectangle?(ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626430177)).Bounds),
