@@ -46,6 +46,19 @@ public sealed class GameFixture : IDisposable
         }
     }
 
+    // From the title, Start leads through the introduction into the first battle
+    internal BattleScene StartRun()
+    {
+        Step(1, Keys.F5);
+        Assert.IsType<TitleScene>(Game.GetScene());
+        Step(60);
+        Step(1, Keys.Enter);
+        Step(121);
+        Assert.IsType<CharacterIntroScene>(Game.GetScene());
+        Step(181);
+        return Assert.IsType<BattleScene>(Game.GetScene());
+    }
+
     public void Dispose()
     {
         Run(() => Game.Dispose());
