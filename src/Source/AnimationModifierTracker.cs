@@ -3,21 +3,65 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using FEXNA_Library;
 
+// Runs one animation a tick at a time: x is the frame, y the tick within it, jump_timer the ticks left to run
+// counting the current one; paused once an animation that does not loop has run them all, holding its last tick.
 partial class AnimationModifierTracker {
-    Battle_Animation_Data GetAnimation() { return new Battle_Animation_Data(); }
-    void SetAnimationModifiers() { animation_modifier = new List<Battle_Animtion_Modifier>(); }
-    public void Update() { }
-    public bool IsFinished() { return false; }
+    Battle_Animation_Data GetAnimation() { return ContentHolder.GetAnimation(animation_id); }
+    void SetAnimationModifiers() {
+        paused = false;
+        animation_modifier = new List<Battle_Animtion_Modifier>();
+    }
+
+    public void Update() {
+        if (paused)
+            return;
+        Battle_Animation_Data animation = GetAnimation();
+        if (--jump_timer == 0) {
+            paused = !animation.loop;
+            if (paused)
+                return;
+            jump_timer = animation.duration + 1;
+            x = y = 0;
+        }
+        else if (++y == animation.frames[x].time) {
+            x++;
+            y = 0;
+        }
+        foreach (string sound in animation.frames[x].GetSoundsByKey(y))
+            ContentHolder.GetAudio().play_se("Battle", sound);
+    }
+    public bool IsFinished() { return paused; }
     public bool IsDone() { return IsFinished(); }
-    public int FrameIndex() { return 0; }
+    public int FrameIndex() { return x; }
     public int CurrentFrame() { return FrameIndex(); }
     public int GetFrame() { return FrameIndex(); }
-    public int FrameTick() { return 0; }
+    public int FrameTick() { return y; }
     public int FrameTimer() { return FrameTick(); }
     public int GetFrameTick() { return FrameTick(); }
     public int CurrentFrameTick() { return FrameTick(); }
-    public void SetTween(Frame_Tween_Types type, int image, float value) { }
-    public void CheckFrameTween(Frame_Tween_Types type, int image, float value) { }
-    public void el(SpriteBatch sprite_batch, Texture2D texture, Vector2 loc, bool flip, Frame_Data frame_data) { }
-    public void em(SpriteBatch sprite_batch, Texture2D texture, Vector2 loc, bool flip, Frame_Data frame_data) { }
+
+    // Turns an image of every frame by value degrees, in place of the last such tween
+    public void SetTween(Frame_Tween_Types type, int image, float value) {
+        animation_modifier.RemoveAll(modifier => modifier.type == type && modifier.image == image);
+        animation_modifier.Add(new Battle_Animtion_Modifier { type = type, image = image, value = value });
+    }
+    public void CheckFrameTween(Frame_Tween_Types type, int image, float value) { SetTween(type, image, value); }
+
+    // Draws the current frame
+    public void el(SpriteBatch sprite_batch, Texture2D texture, Vector2 loc, bool flip, Frame_Data frame_data) {
+        Draw(sprite_batch, texture, loc, flip, frame_data, Color.White);
+    }
+    // Draws the current frame's outline: its shape in black, a pixel out each way
+    public void em(SpriteBatch sprite_batch, Texture2D texture, Vector2 loc, bool flip, Frame_Data frame_data) {
+        foreach (Vector2 step in new Vector2[] { Vector2.UnitX, -Vector2.UnitX, Vector2.UnitY, -Vector2.UnitY })
+            Draw(sprite_batch, texture, loc + step, flip, frame_data, Color.Black);
+    }
+    void Draw(SpriteBatch sprite_batch, Texture2D texture, Vector2 loc, bool flip, Frame_Data frame_data, Color color) {
+        Battle_Animation_Data animation = GetAnimation().Modified(animation_modifier);
+        Battle_Frame_Data frame = animation.frames[x];
+        frame.DrawLowerFrames(texture, frame_data, sprite_batch, animation, animation_id, x, loc,
+            Matrix.Identity, Vector2.Zero, Vector2.One, flip, false, 255, 0, color);
+        frame.DrawUpperFrames(texture, frame_data, sprite_batch, animation, animation_id, x, loc,
+            Matrix.Identity, Vector2.Zero, Vector2.One, flip, false, 255, 0, color);
+    }
 }
