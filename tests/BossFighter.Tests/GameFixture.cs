@@ -42,6 +42,7 @@ public sealed class GameFixture : IDisposable
         for (int i = 0; i < frames; i++)
         {
             Input.update(new KeyboardState(keys));
+            Microsoft.Xna.Framework.FrameworkDispatcher.Update();
             Game.Step();
         }
     }
