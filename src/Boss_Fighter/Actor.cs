@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Microsoft.Xna.Framework;
-using YetiLibrary;
 
 /// <summary>
 /// The bosses' base: health by kind, routines, and taking the player's hits.
@@ -67,16 +65,7 @@ internal abstract class Actor : Entity
             ElapsedTicks = 0;
             this.AddCoroutine(Idle());
         }
-        while (Coroutines.Count > 0 && !Coroutines[0].MoveNext())
-        {
-            Coroutines.RemoveAt(0);
-            Room = null;
-            ElapsedTicks = 0;
-        }
-        ElapsedTicks++;
-        LockTimer--;
-        if (Coroutines.Count > 1)
-            Coroutines = Coroutines.Take(1).ToList();
+        RunCoroutines();
     }
 
     public override void GatherTargets(List<Entity> entities)

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
@@ -96,12 +95,7 @@ sealed partial class BossAttacks2 : Entity
     }
     protected override void AdvanceFrame()
     {
-        while (Coroutines.Count > 0 && !Coroutines[0].MoveNext())
-        {
-            Coroutines.RemoveAt(0);
-            Room = null;
-        }
-        LockTimer--;
+        RunCoroutines();
     }
     // Attacks have no body to be hit
     public override void GatherTargets(List<Entity> entities)

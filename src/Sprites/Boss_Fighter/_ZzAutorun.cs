@@ -145,15 +145,7 @@ internal abstract class FighterBase : Entity
             ElapsedTicks = 0;
             this.AddCoroutine(Idle());
         }
-        while (Coroutines.Count > 0 && !Coroutines[0].MoveNext()) {
-            Coroutines.RemoveAt(0);
-            Room = null;
-            ElapsedTicks = 0;
-        }
-        ElapsedTicks++;
-        LockTimer--;
-        if (Coroutines.Count > 1)
-            Coroutines = Coroutines.Take(1).ToList();
+        RunCoroutines();
     }
     public override void GatherTargets(List<Entity> characters) {
         Neighbors.Clear();

@@ -138,6 +138,20 @@ abstract class Entity
     {
         this.Coroutines.Add(script.GetEnumerator());
     }
+    // Steps the current routine, moving on to the next one when it ends
+    protected void RunCoroutines()
+    {
+        while (Coroutines.Count > 0 && !Coroutines[0].MoveNext())
+        {
+            Coroutines.RemoveAt(0);
+            Room = null;
+            ElapsedTicks = 0;
+        }
+        ElapsedTicks++;
+        LockTimer--;
+        if (Coroutines.Count > 1)
+            Coroutines = Coroutines.Take(1).ToList();
+    }
 
     public void TriggerCollisions(List<Entity> units)
     {
