@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
@@ -33,9 +34,9 @@ namespace YetiLibrary
     /// </summary>
     class Text_Sprite : Sprite
     {
-        // Font name: glyphs in the order of their cells, and the cell size
-        static readonly System.Collections.Generic.Dictionary<string, string> Glyphs =
-            new System.Collections.Generic.Dictionary<string, string> { { "Digits", "0123456789/" } };
+        // Font name: its glyphs in the order of their cells
+        static readonly Dictionary<string, string> Glyphs =
+            new Dictionary<string, string> { { "Digits", "0123456789/" } };
         const int CellSize = 8;
 
         public string Font = string.Empty;
