@@ -48,12 +48,13 @@ class BossFighterGame : Game
     public void Step()
     {
         ContentHolder.GetAudio().update();
+        bool soft_reset = Input.soft_reset();
         // Battles are stepped through the input timeline, which also takes the soft reset
-        if (scene is BattleScene || Input.soft_reset())
+        if (scene is BattleScene || soft_reset)
             timeline.UpdateLabel();
         else
             scene.update_bg();
-        if (Input.soft_reset())
+        if (soft_reset)
             SetScene(new TitleScene());
         else if (scene.GetPendingName() != string.Empty)
             SetScene(CreateScene(scene.GetPendingName(), scene.GetPendingArgs()));
