@@ -18,7 +18,10 @@ internal sealed class ButtonHistory
     }
     public ButtonHistory(ButtonHistory clone)
     {
-        Array.Copy(clone.input_queue, input_queue, 30);
+        for (int i = 0; i < 30; i++)
+        {
+            input_queue[i] = clone.input_queue[i].ConvertAll(input_icon => input_icon.Clone());
+        }
     }
     public void RecordInputs(InputState state)
     {

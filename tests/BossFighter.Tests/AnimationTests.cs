@@ -161,6 +161,15 @@ public class AnimationTests
             }).A;
             Assert.Equal(255, alphaAt(resting));
             Assert.Equal(0, alphaAt(raised));
+            // The frame drawn alone, as its images stand
+            Battle_Frame_Data frame = ContentHolder.GetAnimation(ContentHolder.ang("Uriel") + 18).frames[0];
+            Assert.Equal(255, Pixel(fixture.Game.GraphicsDevice, resting, batch =>
+            {
+                batch.Begin();
+                frame.DrawFrame(sheet, ContentHolder.anb()["Uriel"], batch, feet, Matrix.Identity, Vector2.Zero, Vector2.One, false, false, 255, 0);
+                frame.DrawUpperFrame(sheet, ContentHolder.anb()["Uriel"], batch, feet, Matrix.Identity, Vector2.Zero, Vector2.One, false, false, 255, 0);
+                batch.End();
+            }).A);
             cannon.SetTween(Frame_Tween_Types.Rotation, 1, -40);
             cannon.SetTween(Frame_Tween_Types.Rotation, 3, -40);
             Assert.Equal(0, alphaAt(resting));

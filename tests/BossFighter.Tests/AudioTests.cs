@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Threading;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
 using MonoGame.Framework.Audio;
 using Xunit;
 
@@ -99,7 +100,7 @@ public class AudioTests
     }
 
     [Fact]
-    public void SoundWithNoFileIsSkipped()
+    public void SoundWithNoFileIsSkippedAndMusicFallsBackOnTheContentManager()
     {
         fixture.Run(() =>
         {
@@ -107,9 +108,9 @@ public class AudioTests
             audio.play_se("System", "No_Such_Sound");
             audio.play_se("No_Such_Folder", "Start");
             Assert.Empty(Manager<List<SoundEffectInstance>>("SfxInstances"));
-            audio.play_bgm("No_Such_Music");
-            Assert.Equal(SoundState.Initial, Manager<SoundEffectInstance>("CurrentBgm").State);
-            Frames(2, () => false);
+            // Music with no Ogg file is asked of the content manager, which has none either
+            Assert.Throws<ContentLoadException>(() => audio.play_bgm("No_Such_Music"));
+            Assert.Null(Manager<SoundEffectInstance>("CurrentBgm"));
         });
     }
 

@@ -124,6 +124,26 @@ public class BattleTests
     }
 
     [Fact]
+    public void AnAerialActionInTheJumpStrikeWindUpTakesItsPlace()
+    {
+        fixture.Run(() =>
+        {
+            BattleScene battle = fixture.StartRun();
+            FighterBase player = Field<FighterBase>(battle, "player");
+            // Jumping up through the boss, a second jump strikes from it
+            Place(player, Field<Actor>(battle, "boss").GetRoundedPosition().X);
+            fixture.Step(1, Keys.Space);
+            fixture.Step(12);
+            fixture.Step(1, Keys.Space);
+            Assert.Equal("JumpStrikeRoutine", Routine(player));
+            fixture.Step(1, Keys.X);
+            Assert.Equal("AerialBasicRoutine", Routine(player));
+            // Without the strike's launch and the cover it gives
+            Assert.Equal(0, (int)typeof(Entity).GetField("FlashTimer", Members).GetValue(player));
+        });
+    }
+
+    [Fact]
     public void PlayerAtZeroHealthFallsAndTheBattleMovesOn()
     {
         fixture.Run(() =>

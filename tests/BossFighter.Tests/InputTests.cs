@@ -105,6 +105,9 @@ public class InputTests
             history.RecordInputs(input);
             input.SetBits(Bits(Buttons.Down, Buttons.Basic_Attack));
             history.RecordInputs(input);
+            // A copy's new inputs shift only its own icons
+            input.SetBits(Bits(Buttons.Up));
+            new ButtonHistory(history).RecordInputs(input);
 
             RenderTarget2D target = new RenderTarget2D(device, 480, 270);
             SpriteBatch batch = new SpriteBatch(device);

@@ -353,7 +353,7 @@ internal sealed partial class BossAttacks : FighterBase {
             while (IsLocked())
                 yield return 0;
             if (!ActionTaken && TryAerialAction())
-                break;
+                yield break;
             if (frame == 5) {
                 BodyBoxes = new Rectangle[] { new Rectangle(-6, -22, 14, 22) };
                 HitBoxes = BodyBoxes;

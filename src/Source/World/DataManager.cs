@@ -31,7 +31,7 @@ public static class BattleFrameExtensions {
     }
 
     public static void DrawFrame(this Battle_Frame_Data frameData, Texture2D texture, Frame_Data fd, SpriteBatch spriteBatch, Vector2 loc, Matrix transform, Vector2 offset, Vector2 scale, bool flip, bool add, int opacity, int blend_mode) {
-        DrawLowerFrames(frameData, texture, fd, spriteBatch, null, 0, 0, loc, transform, offset, scale, flip, add, opacity, blend_mode, Color.White);
+        DrawLowerFrames(frameData, texture, fd, spriteBatch, new Battle_Animation_Data { frames = { frameData } }, 0, 0, loc, transform, offset, scale, flip, add, opacity, blend_mode, Color.White);
     }
     public static void DrawLowerFrames(this Battle_Frame_Data frameData, Texture2D texture, Frame_Data fd, SpriteBatch spriteBatch, Battle_Animation_Data anim_data, int anim_index, int frame_index, Vector2 loc, Matrix transform, Vector2 offset, Vector2 scale, bool flip, bool add, int opacity, int blend_mode, Color color) {
         for (int i = 0; i < frameData.Lower_Frames.Count; i++) {
@@ -39,7 +39,7 @@ public static class BattleFrameExtensions {
         }
     }
     public static void DrawUpperFrame(this Battle_Frame_Data frameData, Texture2D texture, Frame_Data fd, SpriteBatch spriteBatch, Vector2 loc, Matrix transform, Vector2 offset, Vector2 scale, bool flip, bool add, int opacity, int blend_mode) {
-        DrawUpperFrames(frameData, texture, fd, spriteBatch, null, 0, 0, loc, transform, offset, scale, flip, add, opacity, blend_mode, Color.White);
+        DrawUpperFrames(frameData, texture, fd, spriteBatch, new Battle_Animation_Data { frames = { frameData } }, 0, 0, loc, transform, offset, scale, flip, add, opacity, blend_mode, Color.White);
     }
     public static void DrawUpperFrames(this Battle_Frame_Data frameData, Texture2D texture, Frame_Data fd, SpriteBatch spriteBatch, Battle_Animation_Data anim_data, int anim_index, int frame_index, Vector2 loc, Matrix transform, Vector2 offset, Vector2 scale, bool flip, bool add, int opacity, int blend_mode, Color color) {
         for (int i = 0; i < frameData.Upper_Frames.Count; i++) {

@@ -328,10 +328,12 @@ public sealed class AudioManager {
                 }
             }
             catch (FileNotFoundException) {
+                throw;
             }
         }
         catch (FileNotFoundException)
         {
+            reader = null;
             starting_point = 0;
             loop_start = -1;
             loop_length = -1;

@@ -19,6 +19,12 @@ namespace YetiLibrary
             this.texture = texture;
         }
 
+        // The same cell at the same place, moved on its own
+        public Button_Icon Clone()
+        {
+            return (Button_Icon)MemberwiseClone();
+        }
+
         public void draw(SpriteBatch sprite_batch)
         {
             int columns = texture.Width / Size;

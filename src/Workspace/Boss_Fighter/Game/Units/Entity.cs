@@ -138,7 +138,7 @@ abstract class Entity
     {
         this.Coroutines.Add(script.GetEnumerator());
     }
-    // Steps the current routine, moving on to the next one when it ends
+    // Steps the current routine, moving on to the one it queued as it ended: a routine runs alone, so one queued while it runs on is dropped
     protected void RunCoroutines()
     {
         while (Coroutines.Count > 0 && !Coroutines[0].MoveNext())
