@@ -8,11 +8,11 @@ using Microsoft.Xna.Framework;
 internal abstract class Actor : Entity
 {
     protected static Random Rng = new Random();
-    protected UnitKind hy;
+    protected UnitKind Kind;
 
     protected Actor(UnitKind kind)
     {
-        hy = kind;
+        Kind = kind;
         int health = MaxHealth(kind);
         SetHealth(health);
         SetMaxHealth(health);
@@ -36,11 +36,11 @@ internal abstract class Actor : Entity
     protected abstract IEnumerable<int> Idle();
     protected abstract IEnumerable<int> Defeat();
 
-    protected override string DisplayName() { return hy.ToString(); }
+    protected override string DisplayName() { return Kind.ToString(); }
 
     // Whether the boss is alive to be held by a hit
-    internal bool ib() { return !IsDead(); }
-    protected virtual bool CanAdvance() { return ib(); }
+    internal bool IsAlive() { return !IsDead(); }
+    protected virtual bool CanAdvance() { return IsAlive(); }
 
     // Counts the frames in a row that condition held
     protected static int Streak(int count, bool condition) { return condition ? count + 1 : 0; }
@@ -90,9 +90,9 @@ internal abstract class Actor : Entity
         if (CanAdvance())
             LockTimer = data.Cooldown;
         if (string.IsNullOrEmpty(data.Label))
-            ContentHolder.Instance().play_se("Damage", "Metal_Thunk");
+            ContentHolder.GetAudio().play_se("Damage", "Metal_Thunk");
         else
-            ContentHolder.Instance().play_se("Damage", data.Label);
+            ContentHolder.GetAudio().play_se("Damage", data.Label);
         if (IsDead())
         {
             Coroutines.Clear();

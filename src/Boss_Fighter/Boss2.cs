@@ -228,7 +228,7 @@ internal sealed partial class Boss2 : Actor
             while (IsLocked())
                 yield return 0;
 
-            if (Renderer.GetFrameTick() == 0 && Renderer.GetFrame() == 1)
+            if (Renderer.FrameTick() == 0 && Renderer.FrameIndex() == 1)
                 SetFacingRight(!IsFacingRight());
 
             if (Renderer.IsFinished())
@@ -339,9 +339,9 @@ internal sealed partial class Boss2 : Actor
                 yield break;
             }
 
-            if (Renderer.GetFrameTick() == 0)
+            if (Renderer.FrameTick() == 0)
             {
-                switch (Renderer.GetFrame())
+                switch (Renderer.FrameIndex())
                 {
                     case 4:
                     case 8:
@@ -375,7 +375,7 @@ internal sealed partial class Boss2 : Actor
                 }
             }
 
-            if (Renderer.GetFrame() < 4)
+            if (Renderer.FrameIndex() < 4)
                 Displacement *= 0.85f;
             else
                 Displacement *= 0.92f;
@@ -398,7 +398,7 @@ internal sealed partial class Boss2 : Actor
             while (IsLocked())
                 yield return 0;
 
-            if (Renderer.GetFrameTick() == 0 && Renderer.GetFrame() == 1)
+            if (Renderer.FrameTick() == 0 && Renderer.FrameIndex() == 1)
                 SetFacingRight(!IsFacingRight());
 
             if (Renderer.IsFinished())
@@ -408,7 +408,7 @@ internal sealed partial class Boss2 : Actor
             }
 
             Vector2 destination = target.GetRoundedPosition() +
-                new Vector2(((IsFacingRight() ^ (Renderer.GetFrame() < 1)) ? -1 : 1) * range, 27f);
+                new Vector2(((IsFacingRight() ^ (Renderer.FrameIndex() < 1)) ? -1 : 1) * range, 27f);
             Vector2 direction = destination - Position;
             direction.Normalize();
             Displacement += direction * 0.15f;
@@ -445,9 +445,9 @@ internal sealed partial class Boss2 : Actor
                 yield break;
             }
 
-            if (Renderer.GetFrameTick() == 0)
+            if (Renderer.FrameTick() == 0)
             {
-                switch (Renderer.GetFrame())
+                switch (Renderer.FrameIndex())
                 {
                     case 3:
                         HurtBoxes = new Rectangle[] { new Rectangle(0, -147, 119, 147) };
@@ -512,7 +512,7 @@ internal sealed partial class Boss2 : Actor
                 yield return 0;
 
             destination = target.GetRoundedPosition() + new Vector2((IsFacingRight() ? 1 : -1) * -9, 10f);
-            if (Renderer.GetFrame() == 1 || Math.Abs((destination - Position).LengthSquared()) < 4096f)
+            if (Renderer.FrameIndex() == 1 || Math.Abs((destination - Position).LengthSquared()) < 4096f)
                 break;
 
             Vector2 direction = destination - Position;
@@ -545,7 +545,7 @@ internal sealed partial class Boss2 : Actor
                 yield return 0;
 
             destination = target.GetRoundedPosition() + new Vector2((IsFacingRight() ? 1 : -1) * -9, 10f);
-            if (Renderer.GetFrame() == 1 || Math.Abs((destination - Position).LengthSquared()) < 576f)
+            if (Renderer.FrameIndex() == 1 || Math.Abs((destination - Position).LengthSquared()) < 576f)
                 break;
 
             Vector2 direction = destination - Position;
@@ -579,9 +579,9 @@ internal sealed partial class Boss2 : Actor
                 yield break;
             }
 
-            if (Renderer.GetFrameTick() == 0)
+            if (Renderer.FrameTick() == 0)
             {
-                switch (Renderer.GetFrame())
+                switch (Renderer.FrameIndex())
                 {
                     case 4:
                         HurtBoxes = new Rectangle[]
@@ -640,9 +640,9 @@ internal sealed partial class Boss2 : Actor
                 break;
 
             bool holding = false;
-            if (Renderer.GetFrameTick() == 0)
+            if (Renderer.FrameTick() == 0)
             {
-                switch (Renderer.GetFrame())
+                switch (Renderer.FrameIndex())
                 {
                     case 7:
                     case 13:

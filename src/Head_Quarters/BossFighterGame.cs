@@ -63,20 +63,20 @@ class BossFighterGame : Game
     void SetScene(ModeBase new_scene)
     {
         scene = new_scene;
-        ContentHolder.kb.Battle = scene as BattleScene;
+        ContentHolder.State.Battle = scene as BattleScene;
     }
 
     static ModeBase CreateScene(string label, object[] args)
     {
-        if (label == ResourceLookup.Get(-1626429595))
+        if (label == ResourceLookup.GetString(-1626429595))
             return new CharacterIntroScene();
-        if (label == ResourceLookup.Get(-1626429620))
+        if (label == ResourceLookup.GetString(-1626429620))
             return new BattleScene(args);
-        if (label == ResourceLookup.Get(-1626430284))
+        if (label == ResourceLookup.GetString(-1626430284))
             return new ResultFadeScene();
-        if (label == ResourceLookup.Get(-1626430302))
+        if (label == ResourceLookup.GetString(-1626430302))
             return new SplashFadeScene();
-        if (label == ResourceLookup.Get(-1626430322))
+        if (label == ResourceLookup.GetString(-1626430322))
             return new SlideshowScene();
         return new TitleScene();
     }

@@ -6,24 +6,21 @@ using FEXNA;
 static partial class ContentHolder
 {
     public static LockedContentManager Content;
-    public static LockedContentManager jk { get { return Content; } }
     public static RunProgress Progress = new RunProgress();
 
     // The audio service the game creates
     static IAudioService Audio;
     public static void SetAudio(IAudioService audio) { Audio = audio; }
     public static IAudioService GetAudio() { return Audio; }
-    public static IAudioService Instance() { return Audio; }
-    public static IAudioService amw() { return Audio; }
 
     // Input timeline
-    public static GameState kb = new GameState();
-    public static bool kd;
-    public static int jm;
+    public static GameState State = new GameState();
+    public static bool ResetPending;
+    public static int LocalPlayer;
     static int players = 1;
-    public static int anh() { return players; }
-    public static int amz() { return kb.im(); }
-    public static void kl(int value) { players = value; }
+    public static int GetPlayerCount() { return players; }
+    public static int GetLaneCount() { return State.GetLaneCount(); }
+    public static void SetPlayerCount(int value) { players = value; }
 }
 
 /// <summary>

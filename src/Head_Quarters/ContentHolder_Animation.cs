@@ -58,14 +58,14 @@ static partial class ContentHolder
     }
 
     // Base animation id of a sprite name
-    public static int ang(string name) { LoadAnimationData(); return spriteIds[name]; }
+    public static int GetSpriteId(string name) { LoadAnimationData(); return spriteIds[name]; }
     public static Battle_Animation_Data GetAnimation(int id) { LoadAnimationData(); return animationData[id]; }
     // 256-colour palettes by sprite name
-    public static Dictionary<string, Color[]> anp() { LoadAnimationData(); return palettes; }
+    public static Dictionary<string, Color[]> GetPalettes() { LoadAnimationData(); return palettes; }
     // Sprite sheet cells by sprite name
-    public static Dictionary<string, Frame_Data> anb() { LoadAnimationData(); return frameData; }
+    public static Dictionary<string, Frame_Data> GetFrameData() { LoadAnimationData(); return frameData; }
     // The 256x1 texture a palette is uploaded to
-    public static PaletteData anc()
+    public static PaletteData GetPaletteData()
     {
         if (paletteData.palette == null)
             paletteData.palette = new Texture2D(((IGraphicsDeviceService)Content.ServiceProvider.GetService(

@@ -46,16 +46,8 @@ static class ResourceLookup
         { -1626430079, "Type is not an enum" },
     };
 
-    public static string Get(int key)
-    {
-        return Strings[key];
-    }
     public static string GetString(int key)
     {
-        return Get(key);
-    }
-    public static string ale(int key)
-    {
-        return Get(key);
+        return Strings[key];
     }
 }

@@ -31,28 +31,21 @@ partial class AnimationModifierTracker {
             ContentHolder.GetAudio().play_se("Battle", sound);
     }
     public bool IsFinished() { return paused; }
-    public bool IsDone() { return IsFinished(); }
     public int FrameIndex() { return x; }
-    public int CurrentFrame() { return FrameIndex(); }
-    public int GetFrame() { return FrameIndex(); }
     public int FrameTick() { return y; }
-    public int FrameTimer() { return FrameTick(); }
-    public int GetFrameTick() { return FrameTick(); }
-    public int CurrentFrameTick() { return FrameTick(); }
 
     // Turns an image of every frame by value degrees, in place of the last such tween
     public void SetTween(Frame_Tween_Types type, int image, float value) {
         animation_modifier.RemoveAll(modifier => modifier.type == type && modifier.image == image);
         animation_modifier.Add(new Battle_Animtion_Modifier { type = type, image = image, value = value });
     }
-    public void CheckFrameTween(Frame_Tween_Types type, int image, float value) { SetTween(type, image, value); }
 
     // Draws the current frame
-    public void el(SpriteBatch sprite_batch, Texture2D texture, Vector2 loc, bool flip, Frame_Data frame_data) {
+    public void DrawFrame(SpriteBatch sprite_batch, Texture2D texture, Vector2 loc, bool flip, Frame_Data frame_data) {
         Draw(sprite_batch, texture, loc, flip, frame_data, Color.White);
     }
     // Draws the current frame's outline: its shape in black, a pixel out each way
-    public void em(SpriteBatch sprite_batch, Texture2D texture, Vector2 loc, bool flip, Frame_Data frame_data) {
+    public void DrawOutline(SpriteBatch sprite_batch, Texture2D texture, Vector2 loc, bool flip, Frame_Data frame_data) {
         foreach (Vector2 step in new Vector2[] { Vector2.UnitX, -Vector2.UnitX, Vector2.UnitY, -Vector2.UnitY })
             Draw(sprite_batch, texture, loc + step, flip, frame_data, Color.Black);
     }

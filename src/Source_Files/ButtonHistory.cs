@@ -34,87 +34,87 @@ internal sealed class ButtonHistory
             switch ((Training_Inputs)current_training_input)
             {
                 case Training_Inputs.Down:
-                    if ((state.uc(Buttons.Down) && !state.ub(Buttons.Left) && !state.ub(Buttons.Right)) ||
-                        (state.ub(Buttons.Down) && ((state.ud(Buttons.Left) && !state.ub(Buttons.Right))
-                    || (!state.ub(Buttons.Left) && state.ud(Buttons.Right)))))
+                    if ((state.IsTriggered(Buttons.Down) && !state.IsHeld(Buttons.Left) && !state.IsHeld(Buttons.Right)) ||
+                        (state.IsHeld(Buttons.Down) && ((state.IsReleased(Buttons.Left) && !state.IsHeld(Buttons.Right))
+                    || (!state.IsHeld(Buttons.Left) && state.IsReleased(Buttons.Right)))))
                     {
                         add_input = true;
                     }
                     break;
                 case Training_Inputs.DownLeft:
-                    if ((state.uc(Buttons.Down) && state.ub(Buttons.Left)) ||
-                        (state.ub(Buttons.Down) && state.uc(Buttons.Left)))
+                    if ((state.IsTriggered(Buttons.Down) && state.IsHeld(Buttons.Left)) ||
+                        (state.IsHeld(Buttons.Down) && state.IsTriggered(Buttons.Left)))
                     {
                         add_input = true;
                     }
                     break;
                 case Training_Inputs.Left:
-                    if ((state.uc(Buttons.Left) && !state.ub(Buttons.Down) && !state.ub(Buttons.Up)) ||
-                        (state.ub(Buttons.Left) && ((state.ud(Buttons.Down) && !state.ub(Buttons.Up))
-                    || (!state.ub(Buttons.Down) && state.ud(Buttons.Up)))))
+                    if ((state.IsTriggered(Buttons.Left) && !state.IsHeld(Buttons.Down) && !state.IsHeld(Buttons.Up)) ||
+                        (state.IsHeld(Buttons.Left) && ((state.IsReleased(Buttons.Down) && !state.IsHeld(Buttons.Up))
+                    || (!state.IsHeld(Buttons.Down) && state.IsReleased(Buttons.Up)))))
                     {
                         add_input = true;
                     }
                     break;
                 case Training_Inputs.UpLeft:
-                    if ((state.uc(Buttons.Up) && state.ub(Buttons.Left)) ||
-                        (state.ub(Buttons.Up) && state.uc(Buttons.Left)))
+                    if ((state.IsTriggered(Buttons.Up) && state.IsHeld(Buttons.Left)) ||
+                        (state.IsHeld(Buttons.Up) && state.IsTriggered(Buttons.Left)))
                     {
                         add_input = true;
                     }
                     break;
                 case Training_Inputs.Up:
-                    if ((state.uc(Buttons.Up) && !state.ub(Buttons.Left) && !state.ub(Buttons.Right)) ||
-                        (state.ub(Buttons.Up) && ((state.ud(Buttons.Left) && !state.ub(Buttons.Right))
-                    || (!state.ub(Buttons.Left) && state.ud(Buttons.Right)))))
+                    if ((state.IsTriggered(Buttons.Up) && !state.IsHeld(Buttons.Left) && !state.IsHeld(Buttons.Right)) ||
+                        (state.IsHeld(Buttons.Up) && ((state.IsReleased(Buttons.Left) && !state.IsHeld(Buttons.Right))
+                    || (!state.IsHeld(Buttons.Left) && state.IsReleased(Buttons.Right)))))
                     {
                         add_input = true;
                     }
                     break;
                 case Training_Inputs.UpRight:
-                    if ((state.uc(Buttons.Up) && state.ub(Buttons.Right)) ||
-                        (state.ub(Buttons.Up) && state.uc(Buttons.Right)))
+                    if ((state.IsTriggered(Buttons.Up) && state.IsHeld(Buttons.Right)) ||
+                        (state.IsHeld(Buttons.Up) && state.IsTriggered(Buttons.Right)))
                     {
                         add_input = true;
                     }
                     break;
                 case Training_Inputs.Right:
-                    if ((state.uc(Buttons.Right) && !state.ub(Buttons.Down) && !state.ub(Buttons.Up)) ||
-                        (state.ub(Buttons.Right) && ((state.ud(Buttons.Down) && !state.ub(Buttons.Up))
-                    || (!state.ub(Buttons.Down) && state.ud(Buttons.Up)))))
+                    if ((state.IsTriggered(Buttons.Right) && !state.IsHeld(Buttons.Down) && !state.IsHeld(Buttons.Up)) ||
+                        (state.IsHeld(Buttons.Right) && ((state.IsReleased(Buttons.Down) && !state.IsHeld(Buttons.Up))
+                    || (!state.IsHeld(Buttons.Down) && state.IsReleased(Buttons.Up)))))
                     {
                         add_input = true;
                     }
                     break;
                 case Training_Inputs.DownRight:
-                    if ((state.uc(Buttons.Down) && state.ub(Buttons.Right)) ||
-                        (state.ub(Buttons.Down) && state.uc(Buttons.Right)))
+                    if ((state.IsTriggered(Buttons.Down) && state.IsHeld(Buttons.Right)) ||
+                        (state.IsHeld(Buttons.Down) && state.IsTriggered(Buttons.Right)))
                     {
                         add_input = true;
                     }
                     break;
                 case Training_Inputs.Light:
-                    if (state.uc(Buttons.Basic_Attack)) {
+                    if (state.IsTriggered(Buttons.Basic_Attack)) {
                         add_input = true;
                     }
                     break;
                 case Training_Inputs.Medium:
-                    if (state.uc(Buttons.Mobility)) {
+                    if (state.IsTriggered(Buttons.Mobility)) {
                         add_input = true;
                     }
                     break;
                 case Training_Inputs.Heavy:
-                    if (state.uc(Buttons.Tactical)) {
+                    if (state.IsTriggered(Buttons.Tactical)) {
                         add_input = true;
                     }
                     break;
                 case Training_Inputs.Guard:
-                    if (state.uc(Buttons.Guard)) {
+                    if (state.IsTriggered(Buttons.Guard)) {
                         add_input = true;
                     }
                     break;
                 case Training_Inputs.Taunt:
-                    if (state.uc(Buttons.Taunt)) {
+                    if (state.IsTriggered(Buttons.Taunt)) {
                         add_input = true;
                     }
                     break;
@@ -122,7 +122,7 @@ internal sealed class ButtonHistory
 
             if (add_input) {
                 new_inputs.Add(new YetiLibrary.Button_Icon((int)global_var,
-                ContentHolder.jk.Load<Texture2D>("Menu/Battle_UI/training_input_icons")));
+                ContentHolder.Content.Load<Texture2D>("Menu/Battle_UI/training_input_icons")));
                 new_inputs[new_inputs.Count - 1].loc = new Vector2(464,
                     270 - (new_inputs.Count + 1) * 16);
             }

@@ -13,18 +13,18 @@ class InputState
     // Keyboard key of each button, by Buttons value
     static readonly Keys[] Keymap = { Keys.Down, Keys.Left, Keys.Right, Keys.Up, Keys.X, Keys.C, Keys.V, Keys.Space, Keys.G, Keys.T, Keys.B };
 
-    BitArray bits = new BitArray(aog());
-    BitArray previous = new BitArray(aog());
-    int[] heldFrames = new int[aog()];
+    BitArray bits = new BitArray(ButtonCount());
+    BitArray previous = new BitArray(ButtonCount());
+    int[] heldFrames = new int[ButtonCount()];
 
-    public static int aog()
+    public static int ButtonCount()
     {
         return Enum.GetValues(typeof(Buttons)).Length;
     }
     // The local keyboard's buttons
-    public static BitArray aoh()
+    public static BitArray ReadKeyboard()
     {
-        BitArray result = new BitArray(aog());
+        BitArray result = new BitArray(ButtonCount());
         for (int i = 0; i < result.Length; i++)
             result[i] = Input.is_held(Keymap[i]);
         return result;
@@ -39,21 +39,14 @@ class InputState
     }
 
     // Held
-    public bool check(Buttons button) { return bits[(int)button]; }
-    public bool IsHeld(Buttons button) { return check(button); }
-    public bool CheckButton(Buttons button) { return check(button); }
-    public bool ub(Buttons button) { return check(button); }
-    public bool CheckButton(List<Buttons> buttons) { return buttons.TrueForAll(check); }
+    public bool IsHeld(Buttons button) { return bits[(int)button]; }
+    public bool IsHeld(List<Buttons> buttons) { return buttons.TrueForAll(IsHeld); }
     // Frames held
-    public int CheckButtonDamp(Buttons button) { return heldFrames[(int)button]; }
+    public int FramesHeld(Buttons button) { return heldFrames[(int)button]; }
 
     // Pressed this frame
-    public bool check_press(Buttons button) { return bits[(int)button] && !previous[(int)button]; }
-    public bool IsTriggered(Buttons button) { return check_press(button); }
-    public bool CheckButtonPress(Buttons button) { return check_press(button); }
-    public bool uc(Buttons button) { return check_press(button); }
+    public bool IsTriggered(Buttons button) { return bits[(int)button] && !previous[(int)button]; }
 
     // Released this frame
-    public bool CheckEnemyButton(Buttons button) { return !bits[(int)button] && previous[(int)button]; }
-    public bool ud(Buttons button) { return CheckEnemyButton(button); }
+    public bool IsReleased(Buttons button) { return !bits[(int)button] && previous[(int)button]; }
 }

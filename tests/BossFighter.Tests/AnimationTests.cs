@@ -43,7 +43,7 @@ public class AnimationTests
             // Mid-screen on the ground, 16 wide, its lighter quarter in front
             System.Func<int, Color> at = x => Pixel(device, new Point(x, 155),
                 batch => battle.DrawLayers(batch, device, new List<RenderTarget2D>()));
-            Color front = ContentHolder.anp()["Stand_n"][4];
+            Color front = ContentHolder.GetPalettes()["Stand_n"][4];
             Assert.Equal(front, at(246));
             Assert.NotEqual(front, at(234));
             fixture.Step(10, Keys.Left);
@@ -53,7 +53,7 @@ public class AnimationTests
     }
 
     // The player's basic attack (frames 0-4, a swing on frame 2) and walk
-    static AnimationModifierTracker Player(int offset) { return new AnimationModifierTracker(ContentHolder.ang("Stand_n") + offset); }
+    static AnimationModifierTracker Player(int offset) { return new AnimationModifierTracker(ContentHolder.GetSpriteId("Stand_n") + offset); }
 
     [Fact]
     public void TicksRunThroughEachFrameThenAnAttackHoldsFinishedWhileAWalkComesRound()
@@ -77,12 +77,12 @@ public class AnimationTests
                 attack.Update();
             }
             // Each frame ran the ticks its data gives it, the event fired once
-            Assert.Equal(ContentHolder.GetAnimation(ContentHolder.ang("Stand_n") + 11).frames.ConvertAll(frame => frame.time), ticksPerFrame);
+            Assert.Equal(ContentHolder.GetAnimation(ContentHolder.GetSpriteId("Stand_n") + 11).frames.ConvertAll(frame => frame.time), ticksPerFrame);
             Assert.Equal(1, events);
             // Finished, it holds its last tick
             int tick = attack.FrameTick();
             attack.Update();
-            Assert.True(attack.IsDone());
+            Assert.True(attack.IsFinished());
             Assert.Equal(4, attack.FrameIndex());
             Assert.Equal(tick, attack.FrameTick());
 
@@ -91,9 +91,9 @@ public class AnimationTests
             for (int i = 0; i < 200; i++)
             {
                 Assert.False(walk.IsFinished());
-                if (walk.FrameTick() == 0 && walk.CurrentFrame() == 0)
+                if (walk.FrameTick() == 0 && walk.FrameIndex() == 0)
                     starts++;
-                lastFrame = System.Math.Max(lastFrame, walk.CurrentFrame());
+                lastFrame = System.Math.Max(lastFrame, walk.FrameIndex());
                 walk.Update();
             }
             Assert.Equal(3, lastFrame);
@@ -147,27 +147,27 @@ public class AnimationTests
         fixture.Run(() =>
         {
             // Uriel's cannon aim: the arm (images 1 and 3) turns from its pivot, 105 above and 5 behind the feet
-            Texture2D sheet = ContentHolder.jk.Load<Texture2D>("Graphics/Pictures/Uriel");
+            Texture2D sheet = ContentHolder.Content.Load<Texture2D>("Graphics/Pictures/Uriel");
             Vector2 feet = new Vector2(100, 200), pivot = feet + new Vector2(-5, -105);
             // 90 along the arm: its resting angle, and 40 degrees higher
             Point resting = (pivot + 90 * new Vector2(0.9613f, 0.2756f)).ToPoint();
             Point raised = (pivot + 90 * new Vector2(0.9135f, -0.4067f)).ToPoint();
-            AnimationModifierTracker cannon = new AnimationModifierTracker(ContentHolder.ang("Uriel") + 18);
+            AnimationModifierTracker cannon = new AnimationModifierTracker(ContentHolder.GetSpriteId("Uriel") + 18);
             System.Func<Point, byte> alphaAt = point => Pixel(fixture.Game.GraphicsDevice, point, batch =>
             {
                 batch.Begin();
-                cannon.el(batch, sheet, feet, false, ContentHolder.anb()["Uriel"]);
+                cannon.DrawFrame(batch, sheet, feet, false, ContentHolder.GetFrameData()["Uriel"]);
                 batch.End();
             }).A;
             Assert.Equal(255, alphaAt(resting));
             Assert.Equal(0, alphaAt(raised));
             // The frame drawn alone, as its images stand
-            Battle_Frame_Data frame = ContentHolder.GetAnimation(ContentHolder.ang("Uriel") + 18).frames[0];
+            Battle_Frame_Data frame = ContentHolder.GetAnimation(ContentHolder.GetSpriteId("Uriel") + 18).frames[0];
             Assert.Equal(255, Pixel(fixture.Game.GraphicsDevice, resting, batch =>
             {
                 batch.Begin();
-                frame.DrawFrame(sheet, ContentHolder.anb()["Uriel"], batch, feet, Matrix.Identity, Vector2.Zero, Vector2.One, false, false, 255, 0);
-                frame.DrawUpperFrame(sheet, ContentHolder.anb()["Uriel"], batch, feet, Matrix.Identity, Vector2.Zero, Vector2.One, false, false, 255, 0);
+                frame.DrawFrame(sheet, ContentHolder.GetFrameData()["Uriel"], batch, feet, Matrix.Identity, Vector2.Zero, Vector2.One, false, false, 255, 0);
+                frame.DrawUpperFrame(sheet, ContentHolder.GetFrameData()["Uriel"], batch, feet, Matrix.Identity, Vector2.Zero, Vector2.One, false, false, 255, 0);
                 batch.End();
             }).A);
             cannon.SetTween(Frame_Tween_Types.Rotation, 1, -40);

@@ -18,31 +18,30 @@ public class InputTests
 
     static BitArray Bits(params Buttons[] buttons)
     {
-        BitArray bits = new BitArray(InputState.aog());
+        BitArray bits = new BitArray(InputState.ButtonCount());
         foreach (Buttons button in buttons)
             bits[(int)button] = true;
         return bits;
     }
 
     [Fact]
-    public void PressHoldAndReleaseAreToldApartUnderEachName()
+    public void PressHoldAndReleaseAreToldApart()
     {
         InputState input = new InputState();
         input.SetBits(Bits(Buttons.Jump));
-        Assert.True(input.check(Buttons.Jump) && input.IsHeld(Buttons.Jump) && input.CheckButton(Buttons.Jump) && input.ub(Buttons.Jump));
-        Assert.True(input.check_press(Buttons.Jump) && input.IsTriggered(Buttons.Jump) && input.CheckButtonPress(Buttons.Jump) && input.uc(Buttons.Jump));
-        Assert.False(input.CheckEnemyButton(Buttons.Jump) || input.ud(Buttons.Jump) || input.check(Buttons.Left));
+        Assert.True(input.IsHeld(Buttons.Jump) && input.IsTriggered(Buttons.Jump));
+        Assert.False(input.IsReleased(Buttons.Jump) || input.IsHeld(Buttons.Left));
 
         input.SetBits(Bits(Buttons.Jump, Buttons.Left));
         Assert.True(input.IsHeld(Buttons.Jump) && !input.IsTriggered(Buttons.Jump));
-        Assert.Equal(2, input.CheckButtonDamp(Buttons.Jump));
-        Assert.True(input.CheckButton(new List<Buttons> { Buttons.Jump, Buttons.Left }));
-        Assert.False(input.CheckButton(new List<Buttons> { Buttons.Jump, Buttons.Right }));
+        Assert.Equal(2, input.FramesHeld(Buttons.Jump));
+        Assert.True(input.IsHeld(new List<Buttons> { Buttons.Jump, Buttons.Left }));
+        Assert.False(input.IsHeld(new List<Buttons> { Buttons.Jump, Buttons.Right }));
 
         input.SetBits(Bits());
-        Assert.True(input.CheckEnemyButton(Buttons.Jump) && input.ud(Buttons.Jump));
+        Assert.True(input.IsReleased(Buttons.Jump));
         Assert.False(input.IsHeld(Buttons.Jump) || input.IsTriggered(Buttons.Jump));
-        Assert.Equal(0, input.CheckButtonDamp(Buttons.Jump));
+        Assert.Equal(0, input.FramesHeld(Buttons.Jump));
     }
 
     [Fact]
@@ -52,10 +51,10 @@ public class InputTests
         {
             BattleScene battle = fixture.StartRun();
             Entity player = (Entity)typeof(BattleScene).GetField("player", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(battle);
-            int frame = ContentHolder.kb.ik();
+            int frame = ContentHolder.State.GetFrame();
             float start = player.GetRoundedPosition().X;
             fixture.Step(10, Keys.Right);
-            Assert.Equal(frame + 10, ContentHolder.kb.ik());
+            Assert.Equal(frame + 10, ContentHolder.State.GetFrame());
             Assert.True(player.GetRoundedPosition().X > start + 10);
             fixture.Step(20, Keys.Left);
             Assert.True(player.GetRoundedPosition().X < start);

@@ -85,10 +85,10 @@ public class SceneFlowTests
         {
             fixture.StartRun();
             fixture.Step(10, Keys.Right);
-            Assert.True(ContentHolder.kb.ik() > 0);
+            Assert.True(ContentHolder.State.GetFrame() > 0);
             fixture.Step(1, Keys.F5);
             Assert.IsType<TitleScene>(Scene);
-            Assert.Equal(0, ContentHolder.kb.ik());
+            Assert.Equal(0, ContentHolder.State.GetFrame());
         });
     }
 }

@@ -19,9 +19,9 @@ sealed partial class BossAttacks2 : Entity
         {
             while (IsLocked())
                 yield return 0;
-            if (Renderer.IsDone())
+            if (Renderer.IsFinished())
                 break;
-            if (Renderer.CurrentFrame() == 4 && Renderer.CurrentFrameTick() == 0)
+            if (Renderer.FrameIndex() == 4 && Renderer.FrameTick() == 0)
             {
                 HurtBoxes = new Rectangle[] { new Rectangle(-15, -150, 30, 150) };
                 Room = new Combatant()
@@ -36,7 +36,7 @@ sealed partial class BossAttacks2 : Entity
                     Animation = EffectKind.Other
                 };
             }
-            else if (Renderer.CurrentFrame() == 6 && Renderer.CurrentFrameTick() == 0)
+            else if (Renderer.FrameIndex() == 6 && Renderer.FrameTick() == 0)
                 HurtBoxes = null;
             yield return 0;
         }
@@ -61,11 +61,11 @@ sealed partial class BossAttacks2 : Entity
         {
             while (IsLocked())
                 yield return 0;
-            if (Renderer.IsDone())
+            if (Renderer.IsFinished())
                 break;
-            if (Renderer.CurrentFrameTick() == 0)
+            if (Renderer.FrameTick() == 0)
             {
-                switch (Renderer.CurrentFrame())
+                switch (Renderer.FrameIndex())
                 {
                     case 1:
                         HurtBoxes = new Rectangle[] { new Rectangle(14, -160, 36, 160) };
@@ -98,9 +98,9 @@ sealed partial class BossAttacks2 : Entity
         {
             while (IsLocked())
                 yield return 0;
-            if (Renderer.IsDone())
+            if (Renderer.IsFinished())
                 break;
-            Renderer.CheckFrameTween(Frame_Tween_Types.RotZ, 0, tween_angle);
+            Renderer.SetTween(Frame_Tween_Types.RotZ, 0, tween_angle);
             yield return 0;
         }
         Vector2 telegraph_end = new Vector2(((IsFacingRight()) ? 1 : -1) * 2000 * (float)Math.Cos(angle), 2000 * (float)Math.Sin(angle));
@@ -130,7 +130,7 @@ sealed partial class BossAttacks2 : Entity
         {
             while (IsLocked())
                 yield return 0;
-            if (Renderer.IsDone())
+            if (Renderer.IsFinished())
                 break;
             if (spawn_num_frames == 12)
                 Shapes = new Capsule[] { new Capsule(Vector2.Zero, telegraph_end, 20f) };
@@ -149,7 +149,7 @@ sealed partial class BossAttacks2 : Entity
                     Sound = EffectShape.Line
                 };
             }
-            Renderer.CheckFrameTween(Frame_Tween_Types.RotZ, 0, tween_angle);
+            Renderer.SetTween(Frame_Tween_Types.RotZ, 0, tween_angle);
             yield return 0;
             spawn_num_frames++;
         }
@@ -159,8 +159,8 @@ sealed partial class BossAttacks2 : Entity
         {
             while (IsLocked())
                 yield return 0;
-            Renderer.CheckFrameTween(Frame_Tween_Types.RotZ, 0, tween_angle);
-            if (Renderer.IsDone())
+            Renderer.SetTween(Frame_Tween_Types.RotZ, 0, tween_angle);
+            if (Renderer.IsFinished())
                 break;
             yield return 0;
         }
@@ -195,7 +195,7 @@ sealed partial class BossAttacks2 : Entity
         HurtBoxes = null;
         int target_y = (int)Position.Y - 70;
         Renderer = new AnimationModifierTracker(GetSpriteId() + 14);
-        while (!Renderer.IsDone())
+        while (!Renderer.IsFinished())
             yield return 0;
         Renderer = new AnimationModifierTracker(GetSpriteId() + 15);
         while (Position.Y > target_y + 16)
@@ -232,7 +232,7 @@ sealed partial class BossAttacks2 : Entity
         {
             while (IsLocked())
                 yield return 0;
-            if (Renderer.IsDone())
+            if (Renderer.IsFinished())
                 break;
             Displacement.X *= 0.8f;
             ZeroNegligibleVectors();
@@ -248,7 +248,7 @@ sealed partial class BossAttacks2 : Entity
         {
             while (IsLocked())
                 yield return 0;
-            if (Renderer.IsDone())
+            if (Renderer.IsFinished())
             {
                 Renderer = new AnimationModifierTracker(GetSpriteId() + 15);
                 AddCoroutine(NextAttack(target));
@@ -257,7 +257,7 @@ sealed partial class BossAttacks2 : Entity
             Displacement.X *= 0.8f;
             ZeroNegligibleVectors();
             Position += Displacement;
-            if (Renderer.CurrentFrame() == 4 && Renderer.CurrentFrameTick() == 0)
+            if (Renderer.FrameIndex() == 4 && Renderer.FrameTick() == 0)
                 EntitySet.Add(CreateShockwave(Position, IsFacingRight()));
             yield return 0;
         }
@@ -271,9 +271,9 @@ sealed partial class BossAttacks2 : Entity
         {
             while (IsLocked())
                 yield return 0;
-            if (Renderer.IsDone())
+            if (Renderer.IsFinished())
                 break;
-            if (Renderer.CurrentFrame() == 1 && Renderer.CurrentFrameTick() == 0)
+            if (Renderer.FrameIndex() == 1 && Renderer.FrameTick() == 0)
             {
                 HurtBoxes = new Rectangle[] { new Rectangle(-16, 0, 32, 150) };
                 Room = new Combatant()
@@ -288,7 +288,7 @@ sealed partial class BossAttacks2 : Entity
                     Animation = EffectKind.Other
                 };
             }
-            else if (Renderer.CurrentFrame() == 2 && Renderer.CurrentFrameTick() == 0)
+            else if (Renderer.FrameIndex() == 2 && Renderer.FrameTick() == 0)
                 HurtBoxes = null;
             yield return 0;
         }
@@ -303,11 +303,11 @@ sealed partial class BossAttacks2 : Entity
         {
             while (IsLocked())
                 yield return 0;
-            if (Renderer.IsDone())
+            if (Renderer.IsFinished())
                 break;
-            if (Renderer.CurrentFrameTick() == 0)
+            if (Renderer.FrameTick() == 0)
             {
-                switch (Renderer.CurrentFrame())
+                switch (Renderer.FrameIndex())
                 {
                     case 2:
                         HurtBoxes = new Rectangle[] { new Rectangle(-28, -155, 56, 155),
@@ -365,10 +365,10 @@ sealed partial class BossAttacks2 : Entity
         {
             while (IsLocked())
                 yield return 0;
-            Renderer.CheckFrameTween(Frame_Tween_Types.RotZ, 0, tween_angle);
-            if (Renderer.IsDone())
+            Renderer.SetTween(Frame_Tween_Types.RotZ, 0, tween_angle);
+            if (Renderer.IsFinished())
                 break;
-            if (Renderer.CurrentFrameTick() == 0 && Renderer.CurrentFrame() == 1)
+            if (Renderer.FrameTick() == 0 && Renderer.FrameIndex() == 1)
                 Shapes = null;
             Position += Displacement;
             yield return 0;

@@ -118,9 +118,9 @@ internal sealed partial class Boss : Actor
             pendingCount++;
             if (Renderer.FrameTick() == 0)
             {
-                if (Renderer.CurrentFrame() == 0 || Renderer.CurrentFrame() == 3)
+                if (Renderer.FrameIndex() == 0 || Renderer.FrameIndex() == 3)
                     Position += new Vector2((IsFacingRight() ? 1 : -1) * 12, 0f);
-                if (readyToStop && Renderer.CurrentFrame() == 0)
+                if (readyToStop && Renderer.FrameIndex() == 0)
                 {
                     Renderer = new AnimationModifierTracker(GetSpriteId() + 5);
                     AddCoroutine(ArmoredAheadSource());
@@ -156,7 +156,7 @@ internal sealed partial class Boss : Actor
             while (IsLocked())
                 yield return 0;
             pendingCount++;
-            if (Renderer.FrameTick() == 0 && Renderer.CurrentFrame() == 1)
+            if (Renderer.FrameTick() == 0 && Renderer.FrameIndex() == 1)
                 Position += new Vector2((!IsFacingRight() ? 1 : -1) * 12, 0f);
             if (Renderer.IsFinished())
                 break;
@@ -176,9 +176,9 @@ internal sealed partial class Boss : Actor
             pendingCount++;
             if (Renderer.FrameTick() == 0)
             {
-                if (Renderer.CurrentFrame() == 2 || Renderer.CurrentFrame() == 5)
+                if (Renderer.FrameIndex() == 2 || Renderer.FrameIndex() == 5)
                     Position += new Vector2((!IsFacingRight() ? 1 : -1) * 12, 0f);
-                if (readyToStop && Renderer.CurrentFrame() == 0)
+                if (readyToStop && Renderer.FrameIndex() == 0)
                 {
                     Renderer = new AnimationModifierTracker(GetSpriteId() + 8);
                     AddCoroutine(ArmoredAheadSource());
@@ -216,7 +216,7 @@ internal sealed partial class Boss : Actor
                 break;
             if (Renderer.FrameTick() == 0)
             {
-                int frame = Renderer.CurrentFrame();
+                int frame = Renderer.FrameIndex();
                 if (frame == 2 || frame == 6 || frame == 10 || frame == 14)
                     Entity.EntitySet.Add(BossAttacks2.Create(target, IsFacingRight(), (frame - 2) / 4 * 12));
             }
@@ -239,7 +239,7 @@ internal sealed partial class Boss : Actor
                 break;
             if (Renderer.FrameTick() == 0)
             {
-                switch (Renderer.CurrentFrame())
+                switch (Renderer.FrameIndex())
                 {
                     case 2:
                         HurtBoxes = new Rectangle[] {
@@ -282,7 +282,7 @@ internal sealed partial class Boss : Actor
                 break;
             if (Renderer.FrameTick() == 0)
             {
-                switch (Renderer.CurrentFrame())
+                switch (Renderer.FrameIndex())
                 {
                     case 6:
                         BodyBoxes = new Rectangle[] {
@@ -337,7 +337,7 @@ internal sealed partial class Boss : Actor
                         break;
                 }
             }
-            else if (Renderer.CurrentFrame() == 11 && Renderer.FrameTick() == 2)
+            else if (Renderer.FrameIndex() == 11 && Renderer.FrameTick() == 2)
                 HurtBoxes = null;
             yield return 0;
         }
@@ -357,7 +357,7 @@ internal sealed partial class Boss : Actor
                 break;
             if (Renderer.FrameTick() == 0)
             {
-                switch (Renderer.CurrentFrame())
+                switch (Renderer.FrameIndex())
                 {
                     case 4:
                         HitBoxes = new Rectangle[] { new Rectangle(-41, -80, 66, 80) };

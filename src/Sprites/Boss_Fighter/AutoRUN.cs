@@ -55,13 +55,13 @@ internal sealed partial class BossAttacks : FighterBase
         {
             return true;
         }
-        else if (Input.check_press(Buttons.Basic_Attack))
+        else if (Input.IsTriggered(Buttons.Basic_Attack))
         {
             this.AddCoroutine(this.CreateBasicAttack());
             ActionTaken = true;
             return true;
         }
-        else if (Input.check_press(Buttons.Jump))
+        else if (Input.IsTriggered(Buttons.Jump))
         {
             this.AddCoroutine(this.Jump());
             ActionTaken = true;
@@ -71,7 +71,7 @@ internal sealed partial class BossAttacks : FighterBase
         {
             if (not_on_floor)
             {
-                if (!Input.check(Buttons.Right) && !Input.check(Buttons.Left))
+                if (!Input.IsHeld(Buttons.Right) && !Input.IsHeld(Buttons.Left))
                 {
                     this.AddCoroutine(this.Idle());
                     return true;
@@ -79,7 +79,7 @@ internal sealed partial class BossAttacks : FighterBase
             }
             else if (on_ground)
             {
-                if (Input.check(Buttons.Right) || Input.check(Buttons.Left))
+                if (Input.IsHeld(Buttons.Right) || Input.IsHeld(Buttons.Left))
                 {
                     this.AddCoroutine(this.Walk());
                     return true;
@@ -90,14 +90,14 @@ internal sealed partial class BossAttacks : FighterBase
     }
     private bool TryAerialAction()
     {
-        if (Input.check_press(Buttons.Jump) && HasNearbyTarget())
+        if (Input.IsTriggered(Buttons.Jump) && HasNearbyTarget())
         {
             this.AddCoroutine(this.CreateJumpStrike());
             ActionTaken = true;
         }
         else if (TryGroundAction())
             return true;
-        else if (Input.check_press(Buttons.Basic_Attack))
+        else if (Input.IsTriggered(Buttons.Basic_Attack))
         {
             FlashTimer = 0;
             this.AddCoroutine(this.CreateAerialBasicAttack());
@@ -111,20 +111,20 @@ internal sealed partial class BossAttacks : FighterBase
     }
     private bool TryGroundedSpecial()
     {
-        if (MobilityReady() && Input.check_press(Buttons.Mobility))
+        if (MobilityReady() && Input.IsTriggered(Buttons.Mobility))
         {
             StartMobilityCooldown();
             this.AddCoroutine(CreateMobilityDash());
             ActionTaken = true;
         }
-        else if (UltReady() && Input.check_press(Buttons.Ult))
+        else if (UltReady() && Input.IsTriggered(Buttons.Ult))
         {
             FlashTimer = 0;
             StartUltCooldown();
             this.AddCoroutine(CreateUltimate());
             ActionTaken = true;
         }
-        else if (TacticalReady() && Input.check_press(Buttons.Tactical))
+        else if (TacticalReady() && Input.IsTriggered(Buttons.Tactical))
         {
             FlashTimer = 0;
             StartTacticalCooldown();
@@ -137,21 +137,21 @@ internal sealed partial class BossAttacks : FighterBase
     }
     private bool TryGroundAction()
     {
-        if (MobilityReady() && Input.check_press(Buttons.Mobility) && 
+        if (MobilityReady() && Input.IsTriggered(Buttons.Mobility) && 
             !IsGrounded())
         {
             StartMobilityCooldown();
             this.AddCoroutine(CreateAirMobility());
             ActionTaken = true;
         }
-        else if (UltReady() && Input.check_press(Buttons.Ult))
+        else if (UltReady() && Input.IsTriggered(Buttons.Ult))
         {
             FlashTimer = 0;
             StartUltCooldown();
             this.AddCoroutine(CreateAirUltimate());
             ActionTaken = true;
         }
-        else if (TacticalReady() && Input.check_press(Buttons.Tactical))
+        else if (TacticalReady() && Input.IsTriggered(Buttons.Tactical))
         {
             FlashTimer = 0;
             StartTacticalCooldown();

@@ -113,9 +113,9 @@ internal abstract class FighterBase : Entity
     }
     protected void ApplyMovementInput(bool on_ground) {
         if (on_ground) {
-            if (Input.check(Buttons.Right) || Input.check(Buttons.Left)) {
+            if (Input.IsHeld(Buttons.Right) || Input.IsHeld(Buttons.Left)) {
                 if (Math.Abs(Displacement.X) < dash_speed) {
-                    Displacement.X = (float)Additional_Math.double_closer(Displacement.X, (Input.check(Buttons.Right) ?
+                    Displacement.X = (float)Additional_Math.double_closer(Displacement.X, (Input.IsHeld(Buttons.Right) ?
                         1 : -1) * dash_speed, .2f);
                 }
                 else if (Math.Abs(Displacement.X) > dash_speed) {
@@ -187,9 +187,9 @@ internal abstract class FighterBase : Entity
             UltCooldown = 480;
         }
         if (string.IsNullOrEmpty(data.Label))
-            ContentHolder.Instance().play_se("Damage", "Metal_Thunk");
+            ContentHolder.GetAudio().play_se("Damage", "Metal_Thunk");
         else
-            ContentHolder.Instance().play_se("Damage", data.Label);
+            ContentHolder.GetAudio().play_se("Damage", data.Label);
         bool stun = data.Animation == EffectKind.Always ||
             (data.Animation == EffectKind.WhileStunned && StunTimer > 0) || IsDead();
         LockTimer = data.Cooldown;

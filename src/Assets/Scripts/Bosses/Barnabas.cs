@@ -94,8 +94,8 @@ internal sealed partial class Creature : Actor {
             while (true) {
                 while (IsLocked())
                     yield return 0;
-                if (Renderer.FrameTimer() == 0) {
-                    switch (Renderer.CurrentFrame()) {
+                if (Renderer.FrameTick() == 0) {
+                    switch (Renderer.FrameIndex()) {
                         case 0:
                         case 3:
                             BodyBoxes = new Microsoft.Xna.Framework.Rectangle[4];
@@ -146,14 +146,14 @@ internal sealed partial class Creature : Actor {
                 while (IsLocked())
                     yield return 0;
                 ++WalkTicks;
-                if (Renderer.FrameTimer() == 0) {
-                    if (Renderer.CurrentFrame() == 2 || Renderer.CurrentFrame() == 5)
+                if (Renderer.FrameTick() == 0) {
+                    if (Renderer.FrameIndex() == 2 || Renderer.FrameIndex() == 5)
                         Position += new Microsoft.Xna.Framework.Vector2((IsFacingRight() ? 1 : -1) * 25, 0f);
-                    if (stop && Renderer.CurrentFrame() == 5) {
+                    if (stop && Renderer.FrameIndex() == 5) {
                         AddCoroutine(pick_attack_beh());
                         yield break;
                     }
-                    switch (Renderer.CurrentFrame()) {
+                    switch (Renderer.FrameIndex()) {
                         case 0:
                         case 3:
                             BodyBoxes = new Microsoft.Xna.Framework.Rectangle[4];
@@ -216,8 +216,8 @@ internal sealed partial class Creature : Actor {
                     AddCoroutine(pick_attack_beh());
                     yield break;
                 }
-                if (Renderer.FrameTimer() == 0)
-                    switch (Renderer.CurrentFrame()) {
+                if (Renderer.FrameTick() == 0)
+                    switch (Renderer.FrameIndex()) {
                         case 2:
                             BodyBoxes = new Microsoft.Xna.Framework.Rectangle[4];
                             BodyBoxes[0] = new Microsoft.Xna.Framework.Rectangle(49, -47, 56, 38);
@@ -290,8 +290,8 @@ internal sealed partial class Creature : Actor {
                     AddCoroutine(pick_attack_beh());
                     yield break;
                 }
-                if (Renderer.FrameTimer() == 0)
-                    switch (Renderer.CurrentFrame()) {
+                if (Renderer.FrameTick() == 0)
+                    switch (Renderer.FrameIndex()) {
                         case 1:
                             BodyBoxes = new Microsoft.Xna.Framework.Rectangle[4];
                             BodyBoxes[0] = new Microsoft.Xna.Framework.Rectangle(-10, -52, 56, 28);
@@ -370,8 +370,8 @@ internal sealed partial class Creature : Actor {
                     AddCoroutine(pick_attack_beh());
                     yield break;
                 }
-                if (Renderer.FrameTimer() == 0)
-                    switch (Renderer.CurrentFrame()) {
+                if (Renderer.FrameTick() == 0)
+                    switch (Renderer.FrameIndex()) {
                         case 2:
                             BodyBoxes = new Microsoft.Xna.Framework.Rectangle[4];
                             BodyBoxes[0] = new Microsoft.Xna.Framework.Rectangle(21, -108, 45, 28);
@@ -414,8 +414,8 @@ internal sealed partial class Creature : Actor {
                     Position.X += (IsFacingRight() ? 1 : -1) * 25;
                     yield break;
                 }
-                if (Renderer.FrameTimer() == 0)
-                    switch (Renderer.CurrentFrame()) {
+                if (Renderer.FrameTick() == 0)
+                    switch (Renderer.FrameIndex()) {
                         case 8:
                             Position.X += (IsFacingRight() ? 1 : -1) * -25;
                             break;

@@ -55,7 +55,7 @@ class InputSequence {
             AppendButtons(buttons, input, ignore_contradictions, hold, enemy, is_moving_backwards, parts[i], ref success);
             if (success) {
                 foreach (Buttons b in buttons) {
-                    success &= input.CheckButtonDamp(b) >= buffer_threshold;
+                    success &= input.FramesHeld(b) >= buffer_threshold;
                     if (!success) {
                         break;
                     }
@@ -66,7 +66,7 @@ class InputSequence {
                 break;
             }
         }
-        if (all_buttons.Count == 0 || (friendly && input.CheckButton(all_buttons))) {
+        if (all_buttons.Count == 0 || (friendly && input.IsHeld(all_buttons))) {
             return -1;
         }
         if (success) {
@@ -166,79 +166,79 @@ class InputSequence {
                 break; }
             case "Atk": {
                 buttons.Add(Buttons.Basic_Attack);
-                success &= hold ? input.CheckButton(Buttons.Basic_Attack) :
-                    enemy ? input.CheckEnemyButton(Buttons.Basic_Attack) :
-                    input.CheckButtonPress(Buttons.Basic_Attack); break; }
+                success &= hold ? input.IsHeld(Buttons.Basic_Attack) :
+                    enemy ? input.IsReleased(Buttons.Basic_Attack) :
+                    input.IsTriggered(Buttons.Basic_Attack); break; }
             case "Mob": {
                 buttons.Add(Buttons.Mobility);
-                success &= hold ? input.CheckButton(Buttons.Mobility) :
-                    enemy ? input.CheckEnemyButton(Buttons.Mobility) :
-                    input.CheckButtonPress(Buttons.Mobility); break; }
+                success &= hold ? input.IsHeld(Buttons.Mobility) :
+                    enemy ? input.IsReleased(Buttons.Mobility) :
+                    input.IsTriggered(Buttons.Mobility); break; }
             case "Tac": {
                 buttons.Add(Buttons.Tactical);
-                success &= hold ? input.CheckButton(Buttons.Tactical) :
-                    enemy ? input.CheckEnemyButton(Buttons.Tactical) :
-                    input.CheckButtonPress(Buttons.Tactical); break; }
+                success &= hold ? input.IsHeld(Buttons.Tactical) :
+                    enemy ? input.IsReleased(Buttons.Tactical) :
+                    input.IsTriggered(Buttons.Tactical); break; }
             case "Jmp": {
                 buttons.Add(Buttons.Jump);
-                success &= hold ? input.CheckButton(Buttons.Jump) :
-                    enemy ? input.CheckEnemyButton(Buttons.Jump) :
-                    input.CheckButtonPress(Buttons.Jump); break; }
+                success &= hold ? input.IsHeld(Buttons.Jump) :
+                    enemy ? input.IsReleased(Buttons.Jump) :
+                    input.IsTriggered(Buttons.Jump); break; }
             case "Grd": {
                 buttons.Add(Buttons.Guard);
-                success &= hold ? input.CheckButton(Buttons.Guard) :
-                    enemy ? input.CheckEnemyButton(Buttons.Guard) :
-                    input.CheckButtonPress(Buttons.Guard); break; }
+                success &= hold ? input.IsHeld(Buttons.Guard) :
+                    enemy ? input.IsReleased(Buttons.Guard) :
+                    input.IsTriggered(Buttons.Guard); break; }
             case "Tnt": {
                 buttons.Add(Buttons.Taunt);
-                success &= hold ? input.CheckButton(Buttons.Taunt) :
-                    enemy ? input.CheckEnemyButton(Buttons.Taunt) :
-                    input.CheckButtonPress(Buttons.Taunt); break; }
+                success &= hold ? input.IsHeld(Buttons.Taunt) :
+                    enemy ? input.IsReleased(Buttons.Taunt) :
+                    input.IsTriggered(Buttons.Taunt); break; }
         }
     }
     protected bool IsButtonPressed(Buttons button, InputState input, bool ignore_contradictions, bool hold, bool enemy) {
         if (ignore_contradictions) {
             if (hold) {
-                return input.CheckButton(button);
+                return input.IsHeld(button);
             } else if (enemy) {
-                return input.CheckEnemyButton(button);
+                return input.IsReleased(button);
             }
-            return input.CheckButtonPress(button);
+            return input.IsTriggered(button);
         }
         if (hold) {
-            return input.CheckButton(button) &&
-                !input.CheckButton(button_contradictions[button][0]) &&
-                !input.CheckButton(button_contradictions[button][1]);
+            return input.IsHeld(button) &&
+                !input.IsHeld(button_contradictions[button][0]) &&
+                !input.IsHeld(button_contradictions[button][1]);
         } else if (enemy) {
-            return (input.CheckEnemyButton(button) &&
-                !input.CheckButton(button_contradictions[button][0]) &&
-                !input.CheckButton(button_contradictions[button][1])) ||
-                (input.CheckButton(button) &&
-                ((input.CheckButtonPress(button_contradictions[button][0]) && !input.CheckButton(button_contradictions[button][1])) ||
-                (!input.CheckButton(button_contradictions[button][0]) && input.CheckButtonPress(button_contradictions[button][1]))));
+            return (input.IsReleased(button) &&
+                !input.IsHeld(button_contradictions[button][0]) &&
+                !input.IsHeld(button_contradictions[button][1])) ||
+                (input.IsHeld(button) &&
+                ((input.IsTriggered(button_contradictions[button][0]) && !input.IsHeld(button_contradictions[button][1])) ||
+                (!input.IsHeld(button_contradictions[button][0]) && input.IsTriggered(button_contradictions[button][1]))));
         }
-        return (input.CheckButtonPress(button) &&
-            !input.CheckButton(button_contradictions[button][0]) &&
-            !input.CheckButton(button_contradictions[button][1])) ||
-            (input.CheckButton(button) &&
-            ((input.CheckEnemyButton(button_contradictions[button][0]) && !input.CheckButton(button_contradictions[button][1])) ||
-            (!input.CheckButton(button_contradictions[button][0]) && input.CheckEnemyButton(button_contradictions[button][1]))));
+        return (input.IsTriggered(button) &&
+            !input.IsHeld(button_contradictions[button][0]) &&
+            !input.IsHeld(button_contradictions[button][1])) ||
+            (input.IsHeld(button) &&
+            ((input.IsReleased(button_contradictions[button][0]) && !input.IsHeld(button_contradictions[button][1])) ||
+            (!input.IsHeld(button_contradictions[button][0]) && input.IsReleased(button_contradictions[button][1]))));
     }
     protected bool IsChordPressed(Buttons button, Buttons button2, InputState input, bool hold, bool enemy) {
         if (hold) {
-            return input.CheckButton(button) && input.CheckButton(button2);
+            return input.IsHeld(button) && input.IsHeld(button2);
         }
         if (enemy) {
-            if ((input.CheckEnemyButton(button) && input.CheckEnemyButton(button2)) ||
-                (input.CheckEnemyButton(button) && input.CheckButton(button2)) ||
-                (input.CheckButton(button) && input.CheckEnemyButton(button2))) {
+            if ((input.IsReleased(button) && input.IsReleased(button2)) ||
+                (input.IsReleased(button) && input.IsHeld(button2)) ||
+                (input.IsHeld(button) && input.IsReleased(button2))) {
                 return true;
             }
             return false;
         }
-        if ((input.CheckButtonPress(button) && input.CheckButtonPress(button2)) ||
-            (input.CheckButtonPress(button) && input.CheckButton(button2)) ||
-            (input.CheckButton(button) && input.CheckButtonPress(button2))) {
+        if ((input.IsTriggered(button) && input.IsTriggered(button2)) ||
+            (input.IsTriggered(button) && input.IsHeld(button2)) ||
+            (input.IsHeld(button) && input.IsTriggered(button2))) {
             return true;
         }
         return false;

@@ -22,14 +22,14 @@ namespace FEXNA
         }
 
         // Current frame
-        public int ik() { return frame; }
+        public int GetFrame() { return frame; }
         // The frame the next input is for
-        public int il() { return ik() + 1; }
+        public int GetNextFrame() { return GetFrame() + 1; }
         // Input lanes
-        public int im() { return lanes; }
+        public int GetLaneCount() { return lanes; }
 
         // Runs one frame of the battle with that frame's input
-        public void ik(BitArray[] inputs)
+        public void Update(BitArray[] inputs)
         {
             if (Battle != null)
                 Battle.UpdateFrame(inputs);
@@ -37,7 +37,7 @@ namespace FEXNA
         }
 
         // Resets
-        public void ams() { frame = 0; }
-        public void io() { Battle = null; }
+        public void ResetFrame() { frame = 0; }
+        public void ClearBattle() { Battle = null; }
     }
 }

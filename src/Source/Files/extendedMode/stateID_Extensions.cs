@@ -12,14 +12,14 @@ internal sealed partial class Boss : Actor {
     private int phaseStep = 0;
     public Boss(Microsoft.Xna.Framework.Vector2 position, bool facingRight) : base(UnitKind.Uriel)
     {
-        hy = UnitKind.Uriel;
+        Kind = UnitKind.Uriel;
         Position = position;
         this.SetFacingRight(facingRight);
         this.AddCoroutine(BuildPhaseOne());
     }
     protected override bool CanAdvance()
     {
-        return !isStopped && ib();
+        return !isStopped && IsAlive();
     }
     public override void Update()
     {

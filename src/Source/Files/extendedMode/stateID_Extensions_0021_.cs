@@ -50,14 +50,14 @@ sealed class TimelineRecorder
     public TimelineRecorder()
     {
         counterLabel = new Text_Sprite();
-        counterLabel.texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626429753));
-        counterLabel.Font = ResourceLookup.Get(-1626429813);
+        counterLabel.texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.GetString(-1626429753));
+        counterLabel.Font = ResourceLookup.GetString(-1626429813);
         Initialize();
     }
 
     protected int CurrentDepth()
     {
-        return ContentHolder.anh();
+        return ContentHolder.GetPlayerCount();
     }
     public bool IsActive()
     {
@@ -65,19 +65,19 @@ sealed class TimelineRecorder
     }
     protected int GetLimit()
     {
-        return ContentHolder.amz();
+        return ContentHolder.GetLaneCount();
     }
     protected void SetDepth(int value)
     {
-        ContentHolder.kl(value);
+        ContentHolder.SetPlayerCount(value);
     }
     protected GameState GetHead()
     {
-        return ContentHolder.kb;
+        return ContentHolder.State;
     }
     protected void SetHead(GameState value)
     {
-        ContentHolder.kb = value;
+        ContentHolder.State = value;
     }
 
     public void OnReset()
@@ -88,22 +88,22 @@ sealed class TimelineRecorder
     {
         stateBits.Clear();
         branchMap.Clear();
-        flipSets = new Dictionary<int, List<int>>[GetHead().im()];
+        flipSets = new Dictionary<int, List<int>>[GetHead().GetLaneCount()];
         versionCounts.Clear();
 
-        stateBits[GetHead().ik()] = new BitArray[GetHead().im()];
-        for (int i = 0; i < GetHead().im(); i++)
+        stateBits[GetHead().GetFrame()] = new BitArray[GetHead().GetLaneCount()];
+        for (int i = 0; i < GetHead().GetLaneCount(); i++)
         {
-            stateBits[GetHead().ik()][i] = new BitArray(InputState.aog());
+            stateBits[GetHead().GetFrame()][i] = new BitArray(InputState.ButtonCount());
         }
-        versionCounts[GetHead().ik()] = 1;
+        versionCounts[GetHead().GetFrame()] = 1;
 
-        for (int i = GetHead().ik() + 1; i <= GetHead().ik() + depth; i++)
+        for (int i = GetHead().GetFrame() + 1; i <= GetHead().GetFrame() + depth; i++)
         {
             EnsureStateAt(i);
         }
 
-        for (int i = 0; i < GetHead().im(); i++)
+        for (int i = 0; i < GetHead().GetLaneCount(); i++)
         {
             flipSets[i] = new Dictionary<int, List<int>>();
         }
@@ -121,12 +121,12 @@ sealed class TimelineRecorder
             {
                 for (int i = 0; i < CurrentDepth(); i++)
                 {
-                    if (i != ContentHolder.jm)
+                    if (i != ContentHolder.LocalPlayer)
                     {
-                        bool complete = versionCounts.ContainsKey(head.ik()) && !(versionCounts[head.ik()] < CurrentDepth());
+                        bool complete = versionCounts.ContainsKey(head.GetFrame()) && !(versionCounts[head.GetFrame()] < CurrentDepth());
                         if (complete && flipSets[i].Count > 0
-                            ? GetHead().ik() - flipSets[i].Keys.Max() > 60
-                            : GetHead().ik() - head.ik() > 60)
+                            ? GetHead().GetFrame() - flipSets[i].Keys.Max() > 60
+                            : GetHead().GetFrame() - head.GetFrame() > 60)
                         {
                             return true;
                         }
@@ -149,10 +149,10 @@ sealed class TimelineRecorder
 
         lock (syncLock)
         {
-            if (ContentHolder.kd)
+            if (ContentHolder.ResetPending)
             {
                 OnReset();
-                ContentHolder.kd = false;
+                ContentHolder.ResetPending = false;
             }
 
             RecordState();
@@ -161,9 +161,9 @@ sealed class TimelineRecorder
             {
                 lock (flipSets)
                 {
-                    counterLabel.Value = currentIndex.ToString() + ResourceLookup.ale(-1626429731) + head.ik().ToString() +
-                        (CurrentDepth() > 1 && flipSets[1 - ContentHolder.jm].Count > 0
-                            ? ResourceLookup.ale(-1626429731) + flipSets[1 - ContentHolder.jm].Keys.Max().ToString()
+                    counterLabel.Value = currentIndex.ToString() + ResourceLookup.GetString(-1626429731) + head.GetFrame().ToString() +
+                        (CurrentDepth() > 1 && flipSets[1 - ContentHolder.LocalPlayer].Count > 0
+                            ? ResourceLookup.GetString(-1626429731) + flipSets[1 - ContentHolder.LocalPlayer].Keys.Max().ToString()
                             : string.Empty);
                 }
             }
@@ -176,7 +176,7 @@ sealed class TimelineRecorder
     {
         if (Input.soft_reset())
         {
-            ContentHolder.amw().stop();
+            ContentHolder.GetAudio().stop();
             Reset();
             return true;
         }
@@ -191,12 +191,12 @@ sealed class TimelineRecorder
     protected void RecordState()
     {
         EnsureCurrentState();
-        stateBits[GetHead().il() + depth][ContentHolder.jm] = InputState.aoh();
+        stateBits[GetHead().GetNextFrame() + depth][ContentHolder.LocalPlayer] = InputState.ReadKeyboard();
     }
 
     protected void EnsureCurrentState()
     {
-        EnsureStateAt(GetHead().il() + depth);
+        EnsureStateAt(GetHead().GetNextFrame() + depth);
     }
 
     protected void EnsureStateAt(int index)
@@ -205,8 +205,8 @@ sealed class TimelineRecorder
         {
             if (!stateBits.ContainsKey(index))
             {
-                stateBits.Add(index, new BitArray[GetHead().im()]);
-                for (int i = 0; i < GetHead().im() && i < stateBits[index - 1].Length; i++)
+                stateBits.Add(index, new BitArray[GetHead().GetLaneCount()]);
+                for (int i = 0; i < GetHead().GetLaneCount() && i < stateBits[index - 1].Length; i++)
                 {
                     stateBits[index][i] = new BitArray(stateBits[index - 1][i]);
                 }
@@ -219,7 +219,7 @@ sealed class TimelineRecorder
     {
         for (int player = 0; player < CurrentDepth(); player++)
         {
-            int index = head.il();
+            int index = head.GetNextFrame();
             while (flipSets[player].ContainsKey(index))
             {
                 lock (stateBits)
@@ -233,7 +233,7 @@ sealed class TimelineRecorder
                             state[bit] = !state[bit];
                         }
                     }
-                    if (index <= GetHead().ik())
+                    if (index <= GetHead().GetFrame())
                     {
                         bool same = true;
                         for (int i = 0; i < state.Length; i++)
@@ -272,7 +272,7 @@ sealed class TimelineRecorder
         {
             for (int i = 0; i < leftHistory.Length; i++)
             {
-                if (i != ContentHolder.jm)
+                if (i != ContentHolder.LocalPlayer)
                     left += leftHistory[i];
             }
             left /= leftHistory.Length - 1;
@@ -281,7 +281,7 @@ sealed class TimelineRecorder
         {
             for (int i = 0; i < rightHistory.Length; i++)
             {
-                if (i != ContentHolder.jm)
+                if (i != ContentHolder.LocalPlayer)
                     right += rightHistory[i];
             }
             right /= rightHistory.Length - 1;
@@ -303,25 +303,25 @@ sealed class TimelineRecorder
     public void Advance()
     {
         RewindToHead();
-        BitArray[] state = new BitArray[stateBits[GetHead().il()].Length];
-        stateBits[GetHead().il()].CopyTo(state, 0);
-        GetHead().ik(state);
-        currentIndex = GetHead().ik();
+        BitArray[] state = new BitArray[stateBits[GetHead().GetNextFrame()].Length];
+        stateBits[GetHead().GetNextFrame()].CopyTo(state, 0);
+        GetHead().Update(state);
+        currentIndex = GetHead().GetFrame();
         if (CurrentDepth() == 1 || !isActive)
             TrimHistory(currentIndex);
     }
 
     protected void RewindToHead()
     {
-        int target = GetHead().ik();
+        int target = GetHead().GetFrame();
         while (pendingIndices.Count > 0 && pendingIndices.Min() <= target)
         {
             int index = pendingIndices.Min();
             if (invalidIndices.Contains(index))
                 SetHead(new GameState(head));
-            while (GetHead().ik() < index)
+            while (GetHead().GetFrame() < index)
             {
-                GetHead().ik(stateBits[GetHead().il()]);
+                GetHead().Update(stateBits[GetHead().GetNextFrame()]);
             }
             TrimHistory(index);
             while (pendingIndices.Contains(index))
@@ -330,9 +330,9 @@ sealed class TimelineRecorder
             }
             invalidIndices.Remove(index);
         }
-        while (GetHead().ik() < target)
+        while (GetHead().GetFrame() < target)
         {
-            GetHead().ik(stateBits[GetHead().il()]);
+            GetHead().Update(stateBits[GetHead().GetNextFrame()]);
         }
     }
 
@@ -342,11 +342,11 @@ sealed class TimelineRecorder
         {
             if (isActive)
             {
-                while (head.ik() < index)
+                while (head.GetFrame() < index)
                 {
-                    head.ik(stateBits[head.il()]);
-                    stateBits.Remove(head.ik() - 1);
-                    versionCounts.Remove(head.ik() - 1);
+                    head.Update(stateBits[head.GetNextFrame()]);
+                    stateBits.Remove(head.GetFrame() - 1);
+                    versionCounts.Remove(head.GetFrame() - 1);
                 }
                 return;
             }
@@ -361,11 +361,11 @@ sealed class TimelineRecorder
     public void Reset()
     {
         isActive = false;
-        GetHead().ams();
-        GetHead().io();
+        GetHead().ResetFrame();
+        GetHead().ClearBattle();
         head = null;
         Initialize();
-        ContentHolder.jm = 0;
+        ContentHolder.LocalPlayer = 0;
     }
 
     public void Step()

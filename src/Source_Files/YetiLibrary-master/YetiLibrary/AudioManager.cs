@@ -337,7 +337,7 @@ public sealed class AudioManager {
             starting_point = 0;
             loop_start = -1;
             loop_length = -1;
-            new_track = ContentHolder.jk.Load<SoundEffect>("Audio/BGM/" + bgm_name);
+            new_track = ContentHolder.Content.Load<SoundEffect>("Audio/BGM/" + bgm_name);
         }
         if (reader != null) {
             if (loop_length != -1)

@@ -3,18 +3,18 @@ using Microsoft.Xna.Framework;
 namespace YetiLibrary
 {
     /// <summary>
-    /// A segment with a radius: the ends kt and ku, the radius kv
+    /// A segment with a radius: the ends start and end, and its radius
     /// </summary>
     class Capsule
     {
-        public Vector2 kt, ku;
-        public float kv;
+        public Vector2 start, end;
+        public float radius;
 
         public Capsule(Vector2 start, Vector2 end, float radius)
         {
-            kt = start;
-            ku = end;
-            kv = radius;
+            this.start = start;
+            this.end = end;
+            this.radius = radius;
         }
     }
 }

@@ -4,5 +4,5 @@ internal sealed class SoundPathTable
     {
     }
 
-    public static readonly string[] Paths = new string[] { ResourceLookup.ale(-1626430642) };
+    public static readonly string[] Paths = new string[] { ResourceLookup.GetString(-1626430642) };
 }

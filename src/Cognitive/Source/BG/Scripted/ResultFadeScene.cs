@@ -13,9 +13,9 @@ sealed class ResultFadeScene : ModeBase
 
     public ResultFadeScene()
     {
-        defaultLabel = ResourceLookup.Get(-1626430284);
+        defaultLabel = ResourceLookup.GetString(-1626430284);
         win = new Sprite();
-        win.texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626431142));
+        win.texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.GetString(-1626431142));
         win.opacity = 0;
     }
 
@@ -30,7 +30,7 @@ sealed class ResultFadeScene : ModeBase
         if (timer >= 540 && timer <= 600)
             win.opacity = (600 - timer) * 255 / 60;
         if (timer == 630)
-            SetPending(ResourceLookup.Get(-1626430322), null);
+            SetPending(ResourceLookup.GetString(-1626430322), null);
         timer++;
         base.update_bg();
     }

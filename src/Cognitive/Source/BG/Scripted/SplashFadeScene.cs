@@ -13,9 +13,9 @@ sealed class SplashFadeScene : ModeBase
 
     public SplashFadeScene()
     {
-        defaultLabel = ResourceLookup.Get(-1626430302);
+        defaultLabel = ResourceLookup.GetString(-1626430302);
         udn = new Sprite();
-        udn.texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626431110));
+        udn.texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.GetString(-1626431110));
         udn.opacity = 0;
     }
 
@@ -31,7 +31,7 @@ sealed class SplashFadeScene : ModeBase
         if (timer >= 540 && timer <= 600)
             udn.opacity = (600 - timer) * 255 / 60;
         if (timer == 630)
-            SetPending(ResourceLookup.Get(-1626430322), null);
+            SetPending(ResourceLookup.GetString(-1626430322), null);
         timer++;
         base.update_bg();
     }

@@ -94,7 +94,7 @@ abstract class Entity
         return dist;
     }
     protected Texture2D GetSprite() { return LoadTexture(DisplayName()); }
-    protected int GetSpriteId() { return ContentHolder.ang(DisplayName()); }
+    protected int GetSpriteId() { return ContentHolder.GetSpriteId(DisplayName()); }
     public bool IsInRoom() { return Room != null && Room.IsActive(); }
     public bool IsLocked() { return LockTimer > 0; }
     public bool IsStunned() { return StunTimer > 0; }
@@ -109,8 +109,8 @@ abstract class Entity
 
     protected void LoadPalette()
     {
-        for (int i = 0; i < ContentHolder.anp()[DisplayName()].Length; i++)
-            Palette[i] = ContentHolder.anp()[DisplayName()][i];
+        for (int i = 0; i < ContentHolder.GetPalettes()[DisplayName()].Length; i++)
+            Palette[i] = ContentHolder.GetPalettes()[DisplayName()][i];
     }
     public virtual void Update()
     {
@@ -235,10 +235,10 @@ abstract class Entity
         Capsule[] points = new Capsule[Shapes.Length];
         for (int i = 0; i < Shapes.Length; i++)
         {
-            Vector2 point1 = new Vector2((int)(GetRoundedPosition().X + (IsFacingRight() ? 1 : -1) * Shapes[i].kt.X * drawScale.X), (int)(GetRoundedPosition().Y + Shapes[i].kt.Y * drawScale.Y));
-            Vector2 point2 = new Vector2((int)(GetRoundedPosition().X + (IsFacingRight() ? 1 : -1) * Shapes[i].ku.X * drawScale.X), (int)(GetRoundedPosition().Y + Shapes[i].ku.Y * drawScale.Y));
+            Vector2 point1 = new Vector2((int)(GetRoundedPosition().X + (IsFacingRight() ? 1 : -1) * Shapes[i].start.X * drawScale.X), (int)(GetRoundedPosition().Y + Shapes[i].start.Y * drawScale.Y));
+            Vector2 point2 = new Vector2((int)(GetRoundedPosition().X + (IsFacingRight() ? 1 : -1) * Shapes[i].end.X * drawScale.X), (int)(GetRoundedPosition().Y + Shapes[i].end.Y * drawScale.Y));
             float seg_angle = (float)Math.Atan2(point2.Y - point1.Y, point2.X - point1.X);
-            float r = (Additional_Math.from_polar(seg_angle + MathHelper.PiOver2, Shapes[i].kv) * drawScale).Length();
+            float r = (Additional_Math.from_polar(seg_angle + MathHelper.PiOver2, Shapes[i].radius) * drawScale).Length();
             points[i] = new Capsule( point1, point2, r );
         }
         return points;
@@ -302,18 +302,18 @@ abstract class Entity
         for (int i = 0; i < attacker.Length; i++)
         {
             Vector2 def_i = attacker[i], def_f = attacker[(i + 1) % attacker.Length];
-            points = Additional_Math.intersection(defender.kt, defender.ku, def_i, def_f); // Segment intersection
+            points = Additional_Math.intersection(defender.start, defender.end, def_i, def_f); // Segment intersection
             if (points.Count > 0)
                 return true;
         }
         for (int i = 0; i < attacker.Length; i++)
         {
             Vector2 atk_i = attacker[i], atk_f = attacker[(i + 1) % attacker.Length];
-            if (Additional_Math.segment_intersects_circle(atk_i, atk_f, defender.kt, defender.kv))
+            if (Additional_Math.segment_intersects_circle(atk_i, atk_f, defender.start, defender.radius))
                 return true;
-            if (Additional_Math.segment_intersects_circle(atk_i, atk_f, defender.ku, defender.kv))
+            if (Additional_Math.segment_intersects_circle(atk_i, atk_f, defender.end, defender.radius))
                 return true;
-            if (Additional_Math.segment_intersects_circle(defender.kt, defender.ku, atk_i, defender.kv))
+            if (Additional_Math.segment_intersects_circle(defender.start, defender.end, atk_i, defender.radius))
                 return true;
         }
         return false;
@@ -366,7 +366,7 @@ abstract class Entity
 
     protected static Texture2D LoadTexture(string name)
     {
-        return ContentHolder.jk.Load<Texture2D>(@"Graphics/Pictures/" + name);
+        return ContentHolder.Content.Load<Texture2D>(@"Graphics/Pictures/" + name);
     }
 
     public void ConfigureEffect(Effect palette_shader)
@@ -383,7 +383,7 @@ abstract class Entity
     {
         if (palette_shader != null)
         {
-            Texture2D palettemap = ContentHolder.anc().palette;
+            Texture2D palettemap = ContentHolder.GetPaletteData().palette;
             palettemap.SetData<Color>(palette);
             spriteBatch.GraphicsDevice.Textures[2] = palettemap;
             spriteBatch.GraphicsDevice.SamplerStates[2] = SamplerState.PointClamp;
@@ -393,16 +393,16 @@ abstract class Entity
     {
         if (GetSprite() != null && Renderer != null)
         {
-            Renderer.el(spriteBatch, GetSprite(), GetRoundedPosition() - camera, !IsFacingRight(),
-                ContentHolder.anb().ContainsKey(DisplayName()) ? ContentHolder.anb()[DisplayName()] : null);
+            Renderer.DrawFrame(spriteBatch, GetSprite(), GetRoundedPosition() - camera, !IsFacingRight(),
+                ContentHolder.GetFrameData().ContainsKey(DisplayName()) ? ContentHolder.GetFrameData()[DisplayName()] : null);
         }
     }
     public void DrawSpriteOutline(SpriteBatch spriteBatch, Vector2 camera)
     {
         if (GetSprite() != null && Renderer != null)
         {
-            Renderer.em(spriteBatch, GetSprite(), GetRoundedPosition() - camera, !IsFacingRight(),
-                ContentHolder.anb().ContainsKey(DisplayName()) ? ContentHolder.anb()[DisplayName()] : null);
+            Renderer.DrawOutline(spriteBatch, GetSprite(), GetRoundedPosition() - camera, !IsFacingRight(),
+                ContentHolder.GetFrameData().ContainsKey(DisplayName()) ? ContentHolder.GetFrameData()[DisplayName()] : null);
         }
     }
     public virtual void DrawBodyBoxes(SpriteBatch spriteBatch, Vector2 camera) { DrawBodyBoxes(spriteBatch, camera, Matrix.Identity); }
@@ -418,7 +418,7 @@ abstract class Entity
                     box.X = box.Width + box.X;
                     box.Width = -box.Width;
                 }
-                spriteBatch.Draw(ContentHolder.jk.Load<Texture2D>(@"Graphics/Pictures/Tile"), Vector2.Transform(GetRoundedPosition() - camera, stretch_matrix), ContentHolder.jk.Load<Texture2D>(@"Graphics/Pictures/Tile").Bounds,
+                spriteBatch.Draw(ContentHolder.Content.Load<Texture2D>(@"Graphics/Pictures/Tile"), Vector2.Transform(GetRoundedPosition() - camera, stretch_matrix), ContentHolder.Content.Load<Texture2D>(@"Graphics/Pictures/Tile").Bounds,
                     new Color(0, FlashTimer > 0 ? 128 : 0, 128, 64), 0,
                     16 * new Vector2((float)(-box.X) / box.Width,
                         (box.Height < 0 ? 1 : 0) + (float)(-(box.Y)) / Math.Abs(box.Height)),
@@ -441,7 +441,7 @@ abstract class Entity
                     box.X = box.Width + box.X;
                     box.Width = -box.Width;
                 }
-                spriteBatch.Draw(ContentHolder.jk.Load<Texture2D>(@"Graphics/Pictures/Tile"), Vector2.Transform(GetRoundedPosition() - camera, stretch_matrix), ContentHolder.jk.Load<Texture2D>(@"Graphics/Pictures/Tile").Bounds,
+                spriteBatch.Draw(ContentHolder.Content.Load<Texture2D>(@"Graphics/Pictures/Tile"), Vector2.Transform(GetRoundedPosition() - camera, stretch_matrix), ContentHolder.Content.Load<Texture2D>(@"Graphics/Pictures/Tile").Bounds,
                     new Color(128, 0, 0, 64), 0,
                     16 * new Vector2((float)(-box.X)/box.Width,
                         (box.Height < 0? 1: 0) + (float)(-(box.Y)) / Math.Abs(box.Height)),
@@ -464,7 +464,7 @@ abstract class Entity
                     box.X = box.Width + box.X;
                     box.Width = -box.Width;
                 }
-                spriteBatch.Draw(ContentHolder.jk.Load<Texture2D>(@"Graphics/Pictures/Tile"), Vector2.Transform(GetRoundedPosition() - camera, stretch_matrix), ContentHolder.jk.Load<Texture2D>(@"Graphics/Pictures/Tile").Bounds,
+                spriteBatch.Draw(ContentHolder.Content.Load<Texture2D>(@"Graphics/Pictures/Tile"), Vector2.Transform(GetRoundedPosition() - camera, stretch_matrix), ContentHolder.Content.Load<Texture2D>(@"Graphics/Pictures/Tile").Bounds,
                     new Color(128, 128, 0, 64), 0,
                     16 * new Vector2((float)(-box.X) / box.Width,
                         (box.Height < 0 ? 1 : 0) + (float)(-(box.Y)) / Math.Abs(box.Height)),
