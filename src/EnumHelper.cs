@@ -11,7 +11,7 @@ internal sealed class EnumHelper {
             }
             return values;
         }
-        throw new Exception(ResourceLookup.GetString(-1626430079));
+        throw new Exception(ResourceLookup.Get(-1626430079));
     }
 }
 internal sealed class ArrayComparer {

@@ -14,14 +14,14 @@ sealed class SlideshowScene : ModeBase
 
     public SlideshowScene()
     {
-        defaultLabel = ResourceLookup.GetString(-1626430322);
+        defaultLabel = ResourceLookup.Get(-1626430322);
         slide = new Sprite();
         LoadSlideTexture();
     }
 
     protected void LoadSlideTexture()
     {
-        slide.texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.GetString(-1626431179) + SoundPathTable.Paths[slide_index]);
+        slide.texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626431179) + SoundPathTable.Paths[slide_index]);
         slide.opacity = 0;
     }
 
@@ -37,13 +37,13 @@ sealed class SlideshowScene : ModeBase
         if (timer >= -30)
         {
             if (Input.triggered(Inputs.Start))
-                SetPending(ResourceLookup.GetString(-1626429573), null);
+                SetPending(ResourceLookup.Get(-1626429573), null);
             else if (timer >= 240 || Input.triggered(Inputs.A))
             {
                 slide_index++;
                 timer = 0;
                 if (slide_index >= SoundPathTable.Paths.Length)
-                    SetPending(ResourceLookup.GetString(-1626429573), null);
+                    SetPending(ResourceLookup.Get(-1626429573), null);
                 else
                     LoadSlideTexture();
             }

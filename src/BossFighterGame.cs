@@ -68,15 +68,15 @@ class BossFighterGame : Game
 
     static ModeBase CreateScene(string label, object[] args)
     {
-        if (label == ResourceLookup.GetString(-1626429595))
+        if (label == ResourceLookup.Get(-1626429595))
             return new CharacterIntroScene();
-        if (label == ResourceLookup.GetString(-1626429620))
+        if (label == ResourceLookup.Get(-1626429620))
             return new BattleScene(args);
-        if (label == ResourceLookup.GetString(-1626430284))
+        if (label == ResourceLookup.Get(-1626430284))
             return new ResultFadeScene();
-        if (label == ResourceLookup.GetString(-1626430302))
+        if (label == ResourceLookup.Get(-1626430302))
             return new SplashFadeScene();
-        if (label == ResourceLookup.GetString(-1626430322))
+        if (label == ResourceLookup.Get(-1626430322))
             return new SlideshowScene();
         return new TitleScene();
     }

@@ -219,7 +219,7 @@ internal sealed partial class BossAttacks : FighterBase {
                     Id = 4,
                     Energy = 1,
                     Cooldown = 1,
-                    Label = ResourceLookup.GetString(-1626430064) };
+                    Label = ResourceLookup.Get(-1626430064) };
             }
             if (!ActionTaken && Input.IsTriggered(Buttons.Jump) && HasNearbyTarget()) {
                 AddCoroutine(CreateJumpStrike());
@@ -580,9 +580,9 @@ internal sealed partial class BossAttacks : FighterBase {
             if (Renderer.IsFinished()) {
                 charge++;
                 if (charge == 31)
-                    ContentHolder.GetAudio().play_se(ResourceLookup.GetString(-1626430087), ResourceLookup.GetString(-1626430036));
+                    ContentHolder.GetAudio().play_se(ResourceLookup.Get(-1626430087), ResourceLookup.Get(-1626430036));
                 else if (charge == 91)
-                    ContentHolder.GetAudio().play_se(ResourceLookup.GetString(-1626430087), ResourceLookup.GetString(-1626430046));
+                    ContentHolder.GetAudio().play_se(ResourceLookup.Get(-1626430087), ResourceLookup.Get(-1626430046));
                 if (!Input.IsHeld(Buttons.Ult)) {
                     if (charge > 90)
                         AddCoroutine(CreateHit());

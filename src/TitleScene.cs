@@ -13,23 +13,23 @@ sealed class TitleScene : ModeBase
 
     public TitleScene()
     {
-        defaultLabel = ResourceLookup.GetString(-1626429573);
+        defaultLabel = ResourceLookup.Get(-1626429573);
         tru_title = new Sprite();
         quote = new Sprite();
         has_cleared = new Sprite();
         thin_line = new Sprite();
         LoadTitleSprites();
-        ContentHolder.GetAudio().play_bgm(ResourceLookup.GetString(-1626430205));
+        ContentHolder.GetAudio().play_bgm(ResourceLookup.Get(-1626430205));
     }
 
     static Random rand = new Random();
     protected void LoadTitleSprites()
     {
-        tru_title.texture = ContentHolder.Content.Load<Texture2D>(String.Format(ResourceLookup.GetString(-1626431041), rand.Next(3) + 1));
-        quote.texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.GetString(-1626431076));
-        has_cleared.texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.GetString(-1626431362));
+        tru_title.texture = ContentHolder.Content.Load<Texture2D>(String.Format(ResourceLookup.Get(-1626431041), rand.Next(3) + 1));
+        quote.texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626431076));
+        has_cleared.texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626431362));
         has_cleared.opacity = 0;
-        thin_line.texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.GetString(-1626430177));
+        thin_line.texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626430177));
         thin_line.dest_rect = new Rectangle?(new Rectangle(0, 0, 480, 270));
         thin_line.tint = new Color(0, 0, 0, 255);
     }
@@ -41,7 +41,7 @@ sealed class TitleScene : ModeBase
         {
             has_cleared.opacity = ((timer % 30) < 15) ? 255 : 0;
             if (timer >= 120)
-                SetPending(ResourceLookup.GetString(-1626429595), new object[] { 1 });
+                SetPending(ResourceLookup.Get(-1626429595), new object[] { 1 });
             else
             {
                 if (timer == 90)
@@ -62,7 +62,7 @@ sealed class TitleScene : ModeBase
             has_cleared.opacity = ((timer_2 > 45) ? 90 - timer_2 : timer_2) * 255 / 45;
             if (timer >= -30 && Input.triggered(Inputs.Start))
             {
-                ContentHolder.GetAudio().play_se(ResourceLookup.GetString(-1626430087), ResourceLookup.GetString(-1626431399));
+                ContentHolder.GetAudio().play_se(ResourceLookup.Get(-1626430087), ResourceLookup.Get(-1626431399));
                 ContentHolder.Progress.BeginRun();
                 hasTransitioned = true;
                 timer = 0;

@@ -28,7 +28,7 @@ sealed class BattleScene : ModeBase
 
     public BattleScene(params object[] info)
     {
-        defaultLabel = ResourceLookup.GetString(-1626429620);
+        defaultLabel = ResourceLookup.Get(-1626429620);
         StageIndex = (int)info[0];
         AddEntity(new BossAttacks(new Vector2(0, 0), true));
         switch ((BossType)info[1])
@@ -36,17 +36,17 @@ sealed class BattleScene : ModeBase
             case BossType.Ramiel:
                 AddEntity(new Creature(new Vector2(300, 0), false));
                 presentation = BossPresentation.Create(PresentationStyle.Animated);
-                ContentHolder.GetAudio().play_bgm(ResourceLookup.GetString(-1626429961));
+                ContentHolder.GetAudio().play_bgm(ResourceLookup.Get(-1626429961));
                 break;
             case BossType.Metatron:
                 AddEntity(new Boss2(new Vector2(300, 0), false));
                 presentation = BossPresentation.Create(PresentationStyle.Blinking);
-                ContentHolder.GetAudio().play_bgm(ResourceLookup.GetString(-1626429974));
+                ContentHolder.GetAudio().play_bgm(ResourceLookup.Get(-1626429974));
                 break;
             case BossType.Uriel:
                 AddEntity(new Boss(new Vector2(300, 0), false));
                 presentation = BossPresentation.Create(PresentationStyle.Static);
-                ContentHolder.GetAudio().play_bgm(ResourceLookup.GetString(-1626430205));
+                ContentHolder.GetAudio().play_bgm(ResourceLookup.Get(-1626430205));
                 break;
             default:
                 throw new ArgumentOutOfRangeException("info");
@@ -57,13 +57,13 @@ sealed class BattleScene : ModeBase
         for (int i = 0; i < Labels.Length; i++)
         {
             Labels[i] = new Text_Sprite();
-            Labels[i].texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.GetString(-1626429753));
+            Labels[i].texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626429753));
             Frames[i] = new Sprite();
-            Frames[i].texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.GetString(-1626429785));
+            Frames[i].texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626429785));
             Labels[i].loc = Frames[i].loc = new Vector2(i * 25, 0) + new Vector2(53, 12);
             // Text position offset locations.
             Labels[i].offset = new Vector2(4, -5);
-            Labels[i].Font = ResourceLookup.GetString(-1626429813);
+            Labels[i].Font = ResourceLookup.Get(-1626429813);
             Labels[i].Value = string.Empty;
             Frames[i].offset = new Vector2(8, 0);
             Frames[i].scale = new Vector2(1.25f);
@@ -180,7 +180,7 @@ sealed class BattleScene : ModeBase
                 ContentHolder.GetAudio().bgm_fade(60);
             if (ClearTimer >= 120)
             {
-                SetPending(ResourceLookup.GetString(-1626430284), null);
+                SetPending(ResourceLookup.Get(-1626430284), null);
                 return;
             }
         }
@@ -194,10 +194,10 @@ sealed class BattleScene : ModeBase
                 ContentHolder.Progress.AdvanceBoss();
                 if (ContentHolder.Progress.GetCurrentBoss() == BossType.Raguel)
                 {
-                    SetPending(ResourceLookup.GetString(-1626430302), null);
+                    SetPending(ResourceLookup.Get(-1626430302), null);
                     return;
                 }
-                SetPending(ResourceLookup.GetString(-1626429595), null);
+                SetPending(ResourceLookup.Get(-1626429595), null);
             }
         }
     }
@@ -271,8 +271,8 @@ sealed class BattleScene : ModeBase
             SamplerState.PointClamp, null, null);
         presentation.Draw(spriteBatch, offseto + new Vector2(-240, -162));
         if (ShowOverlay)
-            spriteBatch.Draw(ContentHolder.Content.Load<Texture2D>(ResourceLookup.GetString(-1626430177)), new Vector2(0, 0),
-                new Rectangle?(ContentHolder.Content.Load<Texture2D>(ResourceLookup.GetString(-1626430177)).Bounds),
+            spriteBatch.Draw(ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626430177)), new Vector2(0, 0),
+                new Rectangle?(ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626430177)).Bounds),
                 new Color(0, 0, 0, 128), 0, Vector2.Zero, new Vector2(30, 16.875f), SpriteEffects.None, 0);
         spriteBatch.End();
         DrawEffects(spriteBatch);
@@ -287,25 +287,25 @@ sealed class BattleScene : ModeBase
             unSp.draw(spriteBatch);
         history.DrawHistory(spriteBatch);
         if (fadeFrames > 0)
-            spriteBatch.Draw(ContentHolder.Content.Load<Texture2D>(ResourceLookup.GetString(-1626430177)), new Vector2(0, 0),
-                new Rectangle?(ContentHolder.Content.Load<Texture2D>(ResourceLookup.GetString(-1626430177)).Bounds),
+            spriteBatch.Draw(ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626430177)), new Vector2(0, 0),
+                new Rectangle?(ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626430177)).Bounds),
                 new Color(0, 0, 0, fadeFrames * 255 / 60), 0, Vector2.Zero, new Vector2(30, 16.875f), SpriteEffects.None, 0);
         else if (ClearTimer > 90)
-            spriteBatch.Draw(ContentHolder.Content.Load<Texture2D>(ResourceLookup.GetString(-1626430177)), new Vector2(0, 0),
-                new Rectangle?(ContentHolder.Content.Load<Texture2D>(ResourceLookup.GetString(-1626430177)).Bounds),
+            spriteBatch.Draw(ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626430177)), new Vector2(0, 0),
+                new Rectangle?(ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626430177)).Bounds),
                 new Color(0, 0, 0, (ClearTimer - 90) * 255 / 30), 0, Vector2.Zero, new Vector2(30, 16.875f), SpriteEffects.None, 0);
         else if (DefeatTimer > 0)
         {
             if (DefeatTimer > 30)
             {
                 int i = Math.Min(255, (DefeatTimer - 30) * 255 / 60);
-                spriteBatch.Draw(ContentHolder.Content.Load<Texture2D>(ResourceLookup.GetString(-1626430177)),
-                    new Vector2(0f, 0f), new Rectangle?(ContentHolder.Content.Load<Texture2D>(ResourceLookup.GetString(-1626430177)).Bounds),
+                spriteBatch.Draw(ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626430177)),
+                    new Vector2(0f, 0f), new Rectangle?(ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626430177)).Bounds),
                     new Color(i, i, i, i), 0f, Vector2.Zero, new Vector2(30, 16.875f), SpriteEffects.None, 0f);
             }
             if (DefeatTimer > 150)
-                spriteBatch.Draw(ContentHolder.Content.Load<Texture2D>(ResourceLookup.GetString(-1626430177)), new Vector2(0, 0),
-                    new Rectangle?(ContentHolder.Content.Load<Texture2D>(ResourceLookup.GetString(-1626430177)).Bounds),
+                spriteBatch.Draw(ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626430177)), new Vector2(0, 0),
+                    new Rectangle?(ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626430177)).Bounds),
                     new Color(0, 0, 0, (DefeatTimer - 150) * 255 / 30), 0, Vector2.Zero, new Vector2(30, 16.875f), SpriteEffects.None, 0);
         }
         spriteBatch.End();

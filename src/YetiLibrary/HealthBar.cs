@@ -32,7 +32,7 @@ namespace YetiLibrary
 
         public void Draw(SpriteBatch sprite_batch)
         {
-            Texture2D fill = ContentHolder.Content.Load<Texture2D>(ResourceLookup.GetString(-1626430177));
+            Texture2D fill = ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626430177));
             int x = (int)loc.X + 4, y = (int)loc.Y + 2;
             sprite_batch.Draw(fill, new Rectangle(x - 1, y - 1, Width + 2, Height + 2), Color.Black);
             sprite_batch.Draw(fill, new Rectangle(x, y, (int)(Width * trail), Height), Color.DarkRed);

@@ -11,18 +11,18 @@ sealed class CharacterIntroScene : ModeBase
 
     public CharacterIntroScene()
     {
-        defaultLabel = ResourceLookup.GetString(-1626429595);
+        defaultLabel = ResourceLookup.Get(-1626429595);
         supplement = new Sprite();
         switch (ContentHolder.Progress.GetCurrentBoss())
         {
             case BossType.Ramiel:
-                supplement.texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.GetString(-1626431198));
+                supplement.texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626431198));
                 break;
             case BossType.Metatron:
-                supplement.texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.GetString(-1626431231));
+                supplement.texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626431231));
                 break;
             case BossType.Uriel:
-                supplement.texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.GetString(-1626431004));
+                supplement.texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626431004));
                 break;
         }
         supplement.loc = new Vector2(0, -30);
@@ -37,7 +37,7 @@ sealed class CharacterIntroScene : ModeBase
         switch (temp)
         {
             case 60:
-                ContentHolder.GetAudio().play_se(ResourceLookup.GetString(-1626430087), ResourceLookup.GetString(-1626431029));
+                ContentHolder.GetAudio().play_se(ResourceLookup.Get(-1626430087), ResourceLookup.Get(-1626431029));
                 supplement.opacity = 255;
                 break;
             case 64:
@@ -53,7 +53,7 @@ sealed class CharacterIntroScene : ModeBase
                 supplement.opacity = (73 - timer) * 255 / 10;
                 break;
             case 180:
-                SetPending(ResourceLookup.GetString(-1626429620), new object[] { 1, ContentHolder.Progress.GetCurrentBoss() });
+                SetPending(ResourceLookup.Get(-1626429620), new object[] { 1, ContentHolder.Progress.GetCurrentBoss() });
                 break;
         }
         timer++;

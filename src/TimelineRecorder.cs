@@ -50,8 +50,8 @@ sealed class TimelineRecorder
     public TimelineRecorder()
     {
         counterLabel = new Text_Sprite();
-        counterLabel.texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.GetString(-1626429753));
-        counterLabel.Font = ResourceLookup.GetString(-1626429813);
+        counterLabel.texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626429753));
+        counterLabel.Font = ResourceLookup.Get(-1626429813);
         Initialize();
     }
 
@@ -161,9 +161,9 @@ sealed class TimelineRecorder
             {
                 lock (flipSets)
                 {
-                    counterLabel.Value = currentIndex.ToString() + ResourceLookup.GetString(-1626429731) + head.GetFrame().ToString() +
+                    counterLabel.Value = currentIndex.ToString() + ResourceLookup.Get(-1626429731) + head.GetFrame().ToString() +
                         (CurrentDepth() > 1 && flipSets[1 - ContentHolder.LocalPlayer].Count > 0
-                            ? ResourceLookup.GetString(-1626429731) + flipSets[1 - ContentHolder.LocalPlayer].Keys.Max().ToString()
+                            ? ResourceLookup.Get(-1626429731) + flipSets[1 - ContentHolder.LocalPlayer].Keys.Max().ToString()
                             : string.Empty);
                 }
             }

@@ -46,7 +46,7 @@ static class ResourceLookup
         { -1626430079, "Type is not an enum" },
     };
 
-    public static string GetString(int key)
+    public static string Get(int key)
     {
         return Strings[key];
     }

@@ -1,11 +1,5 @@
 using System.Collections.Generic;
-using Microsoft.Xna.Framework;
 using FEXNA_Library;
-
-public struct GridPoint {
-    public int X, Y;
-    public GridPoint(int x, int y) { this.X = x; this.Y = y; }
-}
 
 partial class AnimationModifierTracker {
     int animation_id, x, y, current_frame, jump_timer, current_pos;

@@ -4,19 +4,19 @@ using Microsoft.Xna.Framework.Graphics;
 using YetiLibrary;
 
 /// <summary>
-/// Fades a full-screen picture in and out, then moves on.
+/// Fades the result picture in and out, then moves on.
 /// </summary>
-sealed class SplashFadeScene : ModeBase
+sealed class ResultFadeScene : ModeBase
 {
     int timer = 0;
-    Sprite udn;
+    Sprite win;
 
-    public SplashFadeScene()
+    public ResultFadeScene()
     {
-        defaultLabel = ResourceLookup.GetString(-1626430302);
-        udn = new Sprite();
-        udn.texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.GetString(-1626431110));
-        udn.opacity = 0;
+        defaultLabel = ResourceLookup.Get(-1626430284);
+        win = new Sprite();
+        win.texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626431142));
+        win.opacity = 0;
     }
 
     public override void update_bg()
@@ -25,13 +25,12 @@ sealed class SplashFadeScene : ModeBase
             return;
         if (timer >= 30 && timer < 540 && Input.triggered(Inputs.Start))
             timer = 540;
-        // Fade in.
         if (timer >= 30 && timer < 90)
-            udn.opacity = (timer - 30) * 255 / 60;
+            win.opacity = (timer - 30) * 255 / 60;
         if (timer >= 540 && timer <= 600)
-            udn.opacity = (600 - timer) * 255 / 60;
+            win.opacity = (600 - timer) * 255 / 60;
         if (timer == 630)
-            SetPending(ResourceLookup.GetString(-1626430322), null);
+            SetPending(ResourceLookup.Get(-1626430322), null);
         timer++;
         base.update_bg();
     }
@@ -41,7 +40,7 @@ sealed class SplashFadeScene : ModeBase
         graphics.SetRenderTarget(rt[0]);
         graphics.Clear(Color.Transparent);
         spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
-        udn.draw(spriteBatch);
+        win.draw(spriteBatch);
         spriteBatch.End();
     }
 }

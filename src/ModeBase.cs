@@ -12,7 +12,7 @@ class ModeBase
     protected bool isFinished;
     protected bool isVisible;
     protected object[] pendingArgs;
-    protected string defaultLabel = ResourceLookup.GetString(-1626429740);
+    protected string defaultLabel = ResourceLookup.Get(-1626429740);
     protected string label = string.Empty;
     protected string pendingName = string.Empty;
 

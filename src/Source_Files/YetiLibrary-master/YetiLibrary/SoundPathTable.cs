@@ -1,8 +1,0 @@
-internal sealed class SoundPathTable
-{
-    public SoundPathTable()
-    {
-    }
-
-    public static readonly string[] Paths = new string[] { ResourceLookup.GetString(-1626430642) };
-}
