@@ -4,8 +4,6 @@ using System.Linq;
 using System.IO;
 using Microsoft.Xna.Framework;
 using MonoGame.Framework.Audio;
-using Microsoft.Xna.Framework.Content;
-using Boss_Fighter;
 using OggSharp;
 
 public sealed class AudioManager {
@@ -16,8 +14,8 @@ public sealed class AudioManager {
     protected SoundEffectInstance MeInstance;
     protected bool BgmPausedForMe; // whether bgm is paused during me
     protected bool SystemSoundLooped;
-    protected int BgmFadeInFrames;
     protected int BgmFadeOutFrames;
+    protected int BgmFadeInFrames;
     protected int BgmFadeCounter;
     protected int BgsFadeFrames;
     protected int BgsFadeCounter;
@@ -25,7 +23,7 @@ public sealed class AudioManager {
     protected int SfxFadeCounter;
     protected bool IsMapTheme;
     protected bool PendingMapTheme;
-    protected bool PendingLooped;
+    protected bool PendingFadeIn;
     protected List<SoundEffectInstance> SfxInstances = new List<SoundEffectInstance>();
     protected string PendingBgmName = string.Empty;
     protected string CurrentBgmName = string.Empty;
@@ -50,11 +48,11 @@ public sealed class AudioManager {
     }
     private bool is_bgm_fading_out()
     {
-        return BgmFadeInFrames > 0;
+        return BgmFadeOutFrames > 0;
     }
     private bool is_bgm_fading_in()
     {
-        return BgmFadeOutFrames > 0;
+        return BgmFadeInFrames > 0;
     }
     private bool is_bgs_fading()
     {
@@ -94,21 +92,21 @@ public sealed class AudioManager {
         if (is_bgm_fading_out())
         {
             BgmFadeCounter++;
-            if (BgmFadeCounter >= BgmFadeInFrames)
+            if (BgmFadeCounter >= BgmFadeOutFrames)
             {
                 clear_bgm_fade();
                 if (PendingBgmName != string.Empty)
                 {
                     if (PendingMapTheme)
                     {
-                        play_map_bgm(PendingBgmName, PendingLooped);
+                        play_map_bgm(PendingBgmName, PendingFadeIn);
                     }
                     else
                     {
-                        play_bgm(PendingBgmName, PendingLooped);
+                        play_bgm(PendingBgmName, PendingFadeIn);
                     }
                     PendingBgmName = string.Empty;
-                    PendingLooped = false;
+                    PendingFadeIn = false;
                     PendingMapTheme = false;
                     return;
                 }
@@ -124,7 +122,7 @@ public sealed class AudioManager {
             }
             else
             {
-                set_cur_bgm_volume(1F * (BgmFadeInFrames - BgmFadeCounter) / BgmFadeInFrames);
+                set_cur_bgm_volume(1F * (BgmFadeOutFrames - BgmFadeCounter) / BgmFadeOutFrames);
             }
         }
         else
@@ -132,15 +130,15 @@ public sealed class AudioManager {
             if (is_bgm_fading_in())
             {
                 BgmFadeCounter++;
-                if (BgmFadeCounter >= BgmFadeOutFrames)
+                if (BgmFadeCounter >= BgmFadeInFrames)
                 {
                     BgmFadeCounter = 0;
-                    BgmFadeOutFrames = 0;
+                    BgmFadeInFrames = 0;
                     set_cur_bgm_volume(1f);
                 }
                 else
                 {
-                    set_cur_bgm_volume(1F * BgmFadeCounter / BgmFadeOutFrames);
+                    set_cur_bgm_volume(1F * BgmFadeCounter / BgmFadeInFrames);
                 }
             }
         }
@@ -283,7 +281,7 @@ public sealed class AudioManager {
             else if (is_bgm_fading_out())
             {
                 PendingBgmName = bgm_name;
-                PendingLooped = fade_in;
+                PendingFadeIn = fade_in;
                 PendingMapTheme = map_theme;
             }
             else
@@ -420,7 +418,7 @@ public sealed class AudioManager {
         if (fade_in_time > 0)
         {
             set_cur_bgm_volume(0f);
-            BgmFadeOutFrames = fade_in_time;
+            BgmFadeInFrames = fade_in_time;
             if (!is_bgm_fading_out())
             {
                 BgmFadeCounter = 0;
@@ -455,9 +453,9 @@ public sealed class AudioManager {
                 if (!is_bgm_fading_out())
                 {
                     set_cur_bgm_volume(1f);
-                    BgmFadeInFrames = fade_out_time;
+                    BgmFadeOutFrames = fade_out_time;
                     BgmFadeCounter = 0;
-                    BgmFadeOutFrames = 0;
+                    BgmFadeInFrames = 0;
                 }
             }
         }
@@ -465,7 +463,7 @@ public sealed class AudioManager {
     }
     private void clear_bgm_fade()
     {
-        BgmFadeInFrames = 0;
+        BgmFadeOutFrames = 0;
         BgmFadeCounter = 0;
     }
     private void backup_bgm()
@@ -576,10 +574,10 @@ public sealed class AudioManager {
     /// <param name="se_name"></param>
     private void play_se(string se_name, string var_name)
     {
-        SoundSlot new_foo = get_foo(se_name, var_name);
-        if (new_foo.Effect == null)
+        SoundSlot slot = get_se(se_name, var_name);
+        if (slot.Effect == null)
             return;
-        SoundEffectInstance new_se = new_foo.Instance;
+        SoundEffectInstance new_se = slot.Instance;
         new_se.Pitch = 0F;
         new_se.Volume = SfxLevel * SfxVolume;
         if (PitchByName.ContainsKey(var_name))
@@ -601,17 +599,17 @@ public sealed class AudioManager {
             else
                 new_se.Dispose();
         }
-        if (new_foo.Enabled)
-            new_foo.Effect.Dispose();
+        if (slot.Enabled)
+            slot.Effect.Dispose();
     }
 
     private void play_system_se(string se_name, string var_name, bool loop)
     {
-        SoundSlot new_foo = get_foo(se_name, var_name, true);
-        if (new_foo.Effect == null)
+        SoundSlot slot = get_se(se_name, var_name, true);
+        if (slot.Effect == null)
             return;
         cancel_system_sound();
-        SystemSound = new_foo.Instance;
+        SystemSound = slot.Instance;
         SystemSound.Pitch = 0F;
         SystemSound.Volume = SfxLevel * SfxVolume;
         if (PitchByName.ContainsKey(var_name))
@@ -624,16 +622,16 @@ public sealed class AudioManager {
             SystemSound = null;
             SystemSoundLooped = false;
         }
-        if (new_foo.Enabled) {
-            new_foo.Effect.Dispose();
+        if (slot.Enabled) {
+            slot.Effect.Dispose();
         }
     }
 
-    private static SoundSlot get_foo(string se_name, string var_name)
+    private static SoundSlot get_se(string se_name, string var_name)
     {
-        return get_foo(se_name, var_name, false);
+        return get_se(se_name, var_name, false);
     }
-    private static SoundSlot get_foo(string se_name, string var_name, bool loop)
+    private static SoundSlot get_se(string se_name, string var_name, bool loop)
     {
         string file_name = "Content/Audio/SE/" + se_name + "/" + var_name + ".ogg";
         SoundEffect cur_sound = null;
@@ -733,15 +731,15 @@ public sealed class AudioManager {
     /// <param name="me_name"></param>
     private void play_me(string me_name, string var_name)
     {
-        SoundSlot new_foo = get_foo(me_name, var_name);
-        if (new_foo.Effect == null)
+        SoundSlot slot = get_se(me_name, var_name);
+        if (slot.Effect == null)
             return;
         if (MeInstance != null)
         {
             MeInstance.Stop();
             MeInstance.Dispose();
         }
-        MeInstance = new_foo.Instance;
+        MeInstance = slot.Instance;
         MeInstance.Pitch = 0F;
         if (PitchByName.ContainsKey(var_name))
             MeInstance.Pitch = PitchByName[var_name];
@@ -754,8 +752,8 @@ public sealed class AudioManager {
                 PausedBgm.Pause();
             BgmPausedForMe = true;
         }
-        if (new_foo.Enabled) {
-            new_foo.Effect.Dispose();
+        if (slot.Enabled) {
+            slot.Effect.Dispose();
         }
     }
 
@@ -833,7 +831,7 @@ public sealed class AudioManager {
         {
             using (BinaryWriter bwave = new BinaryWriter(wave_stream))
             {
-                convert_loop(bwave, OggInfoCache[bgm_name][3], OggInfoCache[bgm_name][4],
+                write_wav(bwave, OggInfoCache[bgm_name][3], OggInfoCache[bgm_name][4],
                     OggDataCache[bgm_name]);
                 wave_stream.Position = 0;
                 bgm = SoundEffect.FromStream(wave_stream);
@@ -877,24 +875,24 @@ public sealed class AudioManager {
             loop_length = -1;
         }
     }
-    private static void convert_loop(BinaryWriter wave, int channels, int sample_rate, byte[] data)
+    private static void write_wav(BinaryWriter wave, int channels, int sample_rate, byte[] data)
     {
         wave.Write(new char[] { 'R', 'I', 'F', 'F' }); // RIFF
-        wave.Write((int)36 + data.Length);
+        wave.Write(36 + data.Length);
         wave.Write(new char[] { 'W', 'A', 'V', 'E' }); // WAVE
         wave.Write(new char[] { 'f', 'm', 't', ' ' }); // fmt 
-        wave.Write((int)16);                               // Subchunk1Size
+        wave.Write(16);                        // Subchunk1Size
         wave.Write((short)1);                              // AudioFormat - PCM = 1
         wave.Write((short)channels);                       // NumChannels
-        wave.Write((int)sample_rate);                      // SampleRate
-        wave.Write((int)((sample_rate * 16 * channels) / 8));         // ByteRate
+        wave.Write(sample_rate);                // SampleRate
+        wave.Write(sample_rate * 16 * channels / 8);         // ByteRate
         wave.Write((short)((16 * channels) / 8));                     // BlockAlign
         wave.Write((short)16);                             // BitsPerSample
         wave.Write(new char[] { 'd', 'a', 't', 'a' });
-        wave.Write((int)(data.Length));
+        wave.Write(data.Length);
         wave.Write(data);
     }
-    private static IEnumerable<byte> get_bytes(OggSharp.PCMChunk buff)
+    private static IEnumerable<byte> get_bytes(PCMChunk buff)
     {
         return buff.Bytes.Take(buff.Length);
     }
