@@ -26,7 +26,7 @@ internal sealed partial class Boss : Actor
 
     bool RollStop()
     {
-        if (forwardStreak != 0 || closeStreak != 0 || midStreak != 0)
+        if (behindStreak != 0 || closeStreak != 0 || highNearStreak != 0)
             return Rng.Next(60) == 0;
         return Rng.Next(300) == 0;
     }
@@ -36,9 +36,9 @@ internal sealed partial class Boss : Actor
         BodyBoxes = StandingBodyBoxes();
         HurtBoxes = null;
         HitBoxes = StandingHitBoxes();
-        isStopped = false;
-        int minDelay = Math.Max(1, 15 - pendingCount / 2);
-        int pace = 1 + pendingCount / 60;
+        isBusy = false;
+        int minDelay = Math.Max(1, 15 - walkTicks / 2);
+        int pace = 1 + walkTicks / 60;
         Renderer = new AnimationModifierTracker(GetSpriteId() + 1);
         while (true)
         {
@@ -46,25 +46,25 @@ internal sealed partial class Boss : Actor
                 yield return 0;
             bool waited = ElapsedTicks > minDelay;
             IEnumerable<int> next = null;
-            if (forwardStreak == 0 && closeStreak == 0 && midStreak == 0 && farStreak == 0)
+            if (behindStreak == 0 && closeStreak == 0 && highNearStreak == 0 && inRangeStreak == 0)
             {
                 if (waited && Rng.Next(60 / pace) == 0)
                     next = ArmoredAheadFallbackSource();
                 else if (waited && Rng.Next(75 / pace) == 0)
-                    next = nearbyStreak == 0 ^ Rng.Next(8) == 0 ? CloseTargetSource() : ArmoredSource();
+                    next = aheadStreak == 0 ^ Rng.Next(8) == 0 ? CloseTargetSource() : ArmoredSource();
             }
-            else if (forwardStreak > 0 && waited && Rng.Next(30 / pace) == 0)
+            else if (behindStreak > 0 && waited && Rng.Next(30 / pace) == 0)
                 next = MiddleSource();
-            else if (midStreak > 0 && waited && Rng.Next(60 / pace) == 0)
+            else if (highNearStreak > 0 && waited && Rng.Next(60 / pace) == 0)
                 next = LeadingSource();
             else if (closeStreak > 0 && waited && Rng.Next(60 / pace) == 0)
                 next = TrailingSource();
             else if (waited && Rng.Next(180 / pace) == 0)
                 next = ArmoredAheadFallbackSource();
-            else if (farStreak > 0 && waited && Rng.Next(180 / pace) == 0)
+            else if (inRangeStreak > 0 && waited && Rng.Next(180 / pace) == 0)
                 next = RearSource();
             else if (waited && Rng.Next(90) == 0)
-                next = nearbyStreak == 0 ^ Rng.Next(8) == 0 ? CloseTargetSource() : ArmoredSource();
+                next = aheadStreak == 0 ^ Rng.Next(8) == 0 ? CloseTargetSource() : ArmoredSource();
 
             if (next != null)
             {
@@ -73,7 +73,7 @@ internal sealed partial class Boss : Actor
             }
             yield return 0;
         }
-        pendingCount = 0;
+        walkTicks = 0;
     }
 
     private IEnumerable<int> EntranceSequence()
@@ -115,7 +115,7 @@ internal sealed partial class Boss : Actor
         {
             while (IsLocked())
                 yield return 0;
-            pendingCount++;
+            walkTicks++;
             if (Renderer.FrameTick() == 0)
             {
                 if (Renderer.FrameIndex() == 0 || Renderer.FrameIndex() == 3)
@@ -140,7 +140,7 @@ internal sealed partial class Boss : Actor
         {
             while (IsLocked())
                 yield return 0;
-            pendingCount++;
+            walkTicks++;
             if (Renderer.IsFinished())
                 break;
             yield return 0;
@@ -155,7 +155,7 @@ internal sealed partial class Boss : Actor
         {
             while (IsLocked())
                 yield return 0;
-            pendingCount++;
+            walkTicks++;
             if (Renderer.FrameTick() == 0 && Renderer.FrameIndex() == 1)
                 Position += new Vector2((!IsFacingRight() ? 1 : -1) * 12, 0f);
             if (Renderer.IsFinished())
@@ -173,7 +173,7 @@ internal sealed partial class Boss : Actor
         {
             while (IsLocked())
                 yield return 0;
-            pendingCount++;
+            walkTicks++;
             if (Renderer.FrameTick() == 0)
             {
                 if (Renderer.FrameIndex() == 2 || Renderer.FrameIndex() == 5)
@@ -290,7 +290,7 @@ internal sealed partial class Boss : Actor
                             new Rectangle(-41, -102, 39, 102) };
                         HitBoxes = new Rectangle[] { new Rectangle(-33, -80, 70, 80) };
                         Position.X += (!IsFacingRight() ? 1 : -1) * 16;
-                        isStopped = true;
+                        isBusy = true;
                         break;
                     case 7:
                         BodyBoxes = new Rectangle[] {
@@ -333,7 +333,7 @@ internal sealed partial class Boss : Actor
                             Animation = EffectKind.Slam,
                             Sound = EffectShape.Wide
                         };
-                        isStopped = false;
+                        isBusy = false;
                         break;
                 }
             }
@@ -472,7 +472,7 @@ internal sealed partial class Boss : Actor
             aim = targetAim;
             rotation = AimRotation(aim, baseAim);
             Vector2 spawn = muzzle + new Vector2(110f * (float)Math.Cos(aim), 110f * (float)Math.Sin(aim));
-            isStopped = true;
+            isBusy = true;
             Entity.EntitySet.Add(BossAttacks2.Create(spawn, aim, IsFacingRight()));
 
             for (int tick = 0; tick < 88; tick++)
@@ -484,7 +484,7 @@ internal sealed partial class Boss : Actor
                 yield return 0;
             }
         }
-        isStopped = false;
+        isBusy = false;
         AddCoroutine(FinalSource());
     }
 

@@ -2,13 +2,13 @@ using System;
 using System.Linq;
 
 internal sealed partial class Boss : Actor {
-    private int forwardStreak;
-    private int nearbyStreak;
-    private int midStreak;
+    private int behindStreak;
+    private int aheadStreak;
+    private int highNearStreak;
     private int closeStreak;
-    private int farStreak;
-    private bool isStopped;
-    private int pendingCount;
+    private int inRangeStreak;
+    private bool isBusy;
+    private int walkTicks;
     private int phaseStep = 0;
     public Boss(Microsoft.Xna.Framework.Vector2 position, bool facingRight) : base(UnitKind.Uriel)
     {
@@ -19,29 +19,29 @@ internal sealed partial class Boss : Actor {
     }
     protected override bool CanAdvance()
     {
-        return !isStopped && IsAlive();
+        return !isBusy && IsAlive();
     }
     public override void Update()
     {
         var fighters = Entity.EntityList.Where(new Func<Entity, bool>(IsFighter));
         var ahead = fighters.Where(new Func<Entity, bool>(IsAhead));
 
-        if (ahead.Count() > 0) nearbyStreak++;
-        else nearbyStreak = 0;
+        if (ahead.Count() > 0) aheadStreak++;
+        else aheadStreak = 0;
 
-        if (fighters.Count() - ahead.Count() > 0) forwardStreak++;
-        else forwardStreak = 0;
+        if (fighters.Count() - ahead.Count() > 0) behindStreak++;
+        else behindStreak = 0;
 
         bool highNear = ahead.Any(new Func<Entity, bool>(IsHighAndNear));
         bool close = ahead.Any(new Func<Entity, bool>(IsClose));
         bool inRange = ahead.Any(new Func<Entity, bool>(IsInRange));
 
-        if (highNear) midStreak++;
-        else midStreak = 0;
+        if (highNear) highNearStreak++;
+        else highNearStreak = 0;
         if (close) closeStreak++;
         else closeStreak = 0;
-        if (inRange) farStreak++;
-        else farStreak = 0;
+        if (inRange) inRangeStreak++;
+        else inRangeStreak = 0;
 
         base.Update();
     }
