@@ -172,35 +172,35 @@ internal sealed partial class BossAttacks : FighterBase
     }
     protected override IEnumerable<int> Walk()
     {
-        return SidestepAttack();
+        return WalkRoutine();
     }
     protected override IEnumerable<int> Jump()
     {
         return JumpRoutine();
     }
-    protected override IEnumerable<int> Stun()
+    protected override IEnumerable<int> Airborne()
     {
-        return JumpArcAttack();
+        return AirborneRoutine();
     }
     protected override IEnumerable<int> GroundHit()
     {
-        return JumpAttack();
+        return GroundHitRoutine();
     }
     protected override IEnumerable<int> Launched()
     {
-        return DiveAttack();
+        return LaunchedRoutine();
     }
-    protected override IEnumerable<int> HitStun()
+    protected override IEnumerable<int> Tumble()
     {
-        return LandingAttack();
+        return TumbleRoutine();
     }
-    protected override IEnumerable<int> Evade()
+    protected override IEnumerable<int> Knockdown()
     {
-        return CrouchAttack();
+        return KnockdownRoutine();
     }
-    protected override IEnumerable<int> Flinch()
+    protected override IEnumerable<int> Defeated()
     {
-        return FinisherAttack();
+        return DefeatedRoutine();
     }
     protected IEnumerable<int> CreateJumpStrike()
     {
@@ -214,25 +214,25 @@ internal sealed partial class BossAttacks : FighterBase
     {
        return AerialBasicRoutine();
     }
-    private IEnumerable<int> CreateSpecialAttack()
+    private IEnumerable<int> CreateAerialBasicLanding()
     {
-       return SpecialAttackRoutine();
+       return AerialBasicLandingRoutine();
     }
     private IEnumerable<int> CreateTacticalGround()
     {
-        return RecoverAttack();
+        return TacticalRoutine();
     }
     private IEnumerable<int> CreateTacticalAir()
     {
-        return RecoverGroundAttack();
+        return AirTacticalRoutine();
     }
-    private IEnumerable<int> CreateGuard()
+    private IEnumerable<int> CreateTacticalLunge()
     {
-        return GuardRoutine();
+        return TacticalLungeRoutine();
     }
     private IEnumerable<int> CreateMobilityDash()
     {
-        return LowKickAttack();
+        return MobilityDashRoutine();
     }
     private IEnumerable<int> CreateAirMobility()
     {
@@ -240,19 +240,19 @@ internal sealed partial class BossAttacks : FighterBase
     }
     private IEnumerable<int> CreateUltimate()
     {
-        return UltimateAttack();
+        return UltimateChargeRoutine();
     }
-    private IEnumerable<int> CreateRecover()
+    private IEnumerable<int> CreateUltimateLevel1()
     {
-        return RecoverRoutine();
+        return UltimateLevel1Routine();
     }
-    private IEnumerable<int> CreateShield()
+    private IEnumerable<int> CreateUltimateLevel2()
     {
-        return BurstAttack();
+        return UltimateLevel2Routine();
     }
-    private IEnumerable<int> CreateHit()
+    private IEnumerable<int> CreateUltimateLevel3()
     {
-        return ComboAttack();
+        return UltimateLevel3Routine();
     }
     private IEnumerable<int> CreateAirUltimate()
     {

@@ -20,7 +20,7 @@ internal sealed partial class BossAttacks : FighterBase {
         }
     }
 
-    private IEnumerable<int> SidestepAttack() {
+    private IEnumerable<int> WalkRoutine() {
         BodyBoxes = new Rectangle[] { new Rectangle(-6, -19, 14, 19) };
         HurtBoxes = null;
         HitBoxes = BodyBoxes;
@@ -64,12 +64,12 @@ internal sealed partial class BossAttacks : FighterBase {
             Displacement = new Vector2(0f, -8f);
         }
         Combo = Input.IsHeld(Buttons.Jump) ? 6 : 0;
-        AddCoroutine(Stun());
+        AddCoroutine(Airborne());
         FlashTimer = 10;
         guardFrames = 4;
     }
 
-    private IEnumerable<int> JumpAttack() {
+    private IEnumerable<int> GroundHitRoutine() {
         BodyBoxes = new Rectangle[] { new Rectangle(-6, -19, 14, 19) };
         HurtBoxes = null;
         HitBoxes = BodyBoxes;
@@ -92,7 +92,7 @@ internal sealed partial class BossAttacks : FighterBase {
         }
     }
 
-    private IEnumerable<int> JumpArcAttack() {
+    private IEnumerable<int> AirborneRoutine() {
         BodyBoxes = new Rectangle[] { new Rectangle(-6, -22, 14, 22) };
         HitBoxes = BodyBoxes;
         Renderer = new AnimationModifierTracker(GetSpriteId() + 4);
@@ -123,7 +123,7 @@ internal sealed partial class BossAttacks : FighterBase {
         }
     }
 
-    private IEnumerable<int> DiveAttack() {
+    private IEnumerable<int> LaunchedRoutine() {
         BodyBoxes = new Rectangle[] { new Rectangle(-6, -22, 14, 22) };
         HurtBoxes = null;
         HitBoxes = BodyBoxes;
@@ -133,7 +133,7 @@ internal sealed partial class BossAttacks : FighterBase {
                 yield return 0;
             if (StunTimer == 0) {
                 Combo = 0;
-                AddCoroutine(Stun());
+                AddCoroutine(Airborne());
                 yield break;
             }
             if (!ActionTaken) {
@@ -142,14 +142,14 @@ internal sealed partial class BossAttacks : FighterBase {
                     StunTimer--;
             }
             if (TryLand()) {
-                AddCoroutine(LandingAttack());
+                AddCoroutine(TumbleRoutine());
                 yield break;
             }
             yield return 0;
         }
     }
 
-    private IEnumerable<int> LandingAttack() {
+    private IEnumerable<int> TumbleRoutine() {
         BodyBoxes = new Rectangle[] { new Rectangle(-6, -22, 14, 22) };
         HurtBoxes = null;
         HitBoxes = BodyBoxes;
@@ -167,16 +167,16 @@ internal sealed partial class BossAttacks : FighterBase {
             FlashTimer = 1;
             if (TryLand()) {
                 if (IsDead())
-                    AddCoroutine(Flinch());
+                    AddCoroutine(Defeated());
                 else
-                    AddCoroutine(Evade());
+                    AddCoroutine(Knockdown());
                 yield break;
             }
             yield return 0;
         }
     }
 
-    private IEnumerable<int> ComboAttack() {
+    private IEnumerable<int> UltimateLevel3Routine() {
         BodyBoxes = new Rectangle[] { new Rectangle(-6, -19, 14, 19) };
         HurtBoxes = new Rectangle[] {
             new Rectangle(4, -17, 10, 17),
@@ -227,7 +227,7 @@ internal sealed partial class BossAttacks : FighterBase {
                 yield break;
             }
             if (Renderer.IsFinished()) {
-                AddCoroutine(Stun());
+                AddCoroutine(Airborne());
                 Combo = 0;
                 yield break;
             }
@@ -242,7 +242,7 @@ internal sealed partial class BossAttacks : FighterBase {
         }
     }
 
-    private IEnumerable<int> CrouchAttack() {
+    private IEnumerable<int> KnockdownRoutine() {
         BodyBoxes = new Rectangle[] { new Rectangle(-6, -19, 14, 19) };
         HurtBoxes = null;
         HitBoxes = BodyBoxes;
@@ -276,7 +276,7 @@ internal sealed partial class BossAttacks : FighterBase {
         }
     }
 
-    private IEnumerable<int> FinisherAttack() {
+    private IEnumerable<int> DefeatedRoutine() {
         BodyBoxes = new Rectangle[] { new Rectangle(-6, -19, 14, 19) };
         HurtBoxes = null;
         HitBoxes = BodyBoxes;
@@ -331,7 +331,7 @@ internal sealed partial class BossAttacks : FighterBase {
                 yield break;
             }
             if (Renderer.IsFinished()) {
-                AddCoroutine(Stun());
+                AddCoroutine(Airborne());
                 Combo = 0;
                 yield break;
             }
@@ -371,7 +371,7 @@ internal sealed partial class BossAttacks : FighterBase {
             Displacement = new Vector2(0f, -8f);
         }
         Combo = Input.IsHeld(Buttons.Jump) ? 6 : 0;
-        AddCoroutine(Stun());
+        AddCoroutine(Airborne());
         FlashTimer = 10;
         guardFrames = 4;
     }
@@ -395,7 +395,7 @@ internal sealed partial class BossAttacks : FighterBase {
             }
             Position += Displacement;
             if (IsGrounded() && (Renderer.FrameIndex() >= 2 || Renderer.IsFinished())) {
-                AddCoroutine(CreateSpecialAttack());
+                AddCoroutine(CreateAerialBasicLanding());
                 yield break;
             }
             if (Renderer.FrameTick() == 0 && Renderer.FrameIndex() == 2) {
@@ -447,7 +447,7 @@ internal sealed partial class BossAttacks : FighterBase {
         }
     }
 
-    private IEnumerable<int> SpecialAttackRoutine() {
+    private IEnumerable<int> AerialBasicLandingRoutine() {
         BodyBoxes = new Rectangle[] { new Rectangle(-6, -19, 14, 19) };
         HurtBoxes = null;
         HitBoxes = BodyBoxes;
@@ -464,7 +464,7 @@ internal sealed partial class BossAttacks : FighterBase {
         AddCoroutine(Idle());
     }
 
-    private IEnumerable<int> RecoverAttack() {
+    private IEnumerable<int> TacticalRoutine() {
         BodyBoxes = new Rectangle[] { new Rectangle(-6, -19, 14, 19) };
         HurtBoxes = null;
         HitBoxes = BodyBoxes;
@@ -475,10 +475,10 @@ internal sealed partial class BossAttacks : FighterBase {
         Renderer = new AnimationModifierTracker(GetSpriteId() + 14);
         while (!Renderer.IsFinished())
             yield return 0;
-        AddCoroutine(CreateGuard());
+        AddCoroutine(CreateTacticalLunge());
     }
 
-    private IEnumerable<int> RecoverGroundAttack() {
+    private IEnumerable<int> AirTacticalRoutine() {
         BodyBoxes = new Rectangle[] { new Rectangle(-6, -22, 14, 22) };
         HurtBoxes = null;
         HitBoxes = BodyBoxes;
@@ -489,10 +489,10 @@ internal sealed partial class BossAttacks : FighterBase {
         Renderer = new AnimationModifierTracker(GetSpriteId() + 14);
         while (!Renderer.IsFinished())
             yield return 0;
-        AddCoroutine(CreateGuard());
+        AddCoroutine(CreateTacticalLunge());
     }
 
-    private IEnumerable<int> GuardRoutine() {
+    private IEnumerable<int> TacticalLungeRoutine() {
         BodyBoxes = new Rectangle[] { new Rectangle(-6, -22, 14, 22) };
         HurtBoxes = new Rectangle[] {
             new Rectangle(-8, -12, 15, 10),
@@ -515,7 +515,7 @@ internal sealed partial class BossAttacks : FighterBase {
             }
             if (Renderer.IsFinished()) {
                 Combo = 0;
-                AddCoroutine(Stun());
+                AddCoroutine(Airborne());
                 yield break;
             }
             if (Renderer.FrameIndex() == 1 && Renderer.FrameTick() == 0) {
@@ -531,7 +531,7 @@ internal sealed partial class BossAttacks : FighterBase {
         }
     }
 
-    private IEnumerable<int> LowKickAttack() {
+    private IEnumerable<int> MobilityDashRoutine() {
         BodyBoxes = new Rectangle[] { new Rectangle(-6, -16, 14, 16) };
         HurtBoxes = null;
         HitBoxes = BodyBoxes;
@@ -566,7 +566,7 @@ internal sealed partial class BossAttacks : FighterBase {
         }
     }
 
-    private IEnumerable<int> UltimateAttack() {
+    private IEnumerable<int> UltimateChargeRoutine() {
         BodyBoxes = new Rectangle[] { new Rectangle(-6, -19, 14, 19) };
         HurtBoxes = null;
         HitBoxes = BodyBoxes;
@@ -585,11 +585,11 @@ internal sealed partial class BossAttacks : FighterBase {
                     ContentHolder.GetAudio().play_se(ResourceLookup.Get(-1626430087), ResourceLookup.Get(-1626430046));
                 if (!Input.IsHeld(Buttons.Ult)) {
                     if (charge > 90)
-                        AddCoroutine(CreateHit());
+                        AddCoroutine(CreateUltimateLevel3());
                     else if (charge > 30)
-                        AddCoroutine(CreateShield());
+                        AddCoroutine(CreateUltimateLevel2());
                     else
-                        AddCoroutine(CreateRecover());
+                        AddCoroutine(CreateUltimateLevel1());
                     ActionTaken = true;
                     yield break;
                 }
@@ -624,7 +624,7 @@ internal sealed partial class BossAttacks : FighterBase {
             }
             if (Renderer.IsFinished()) {
                 Combo = 0;
-                AddCoroutine(Stun());
+                AddCoroutine(Airborne());
                 yield break;
             }
             if (Renderer.FrameIndex() >= 1)
@@ -640,7 +640,7 @@ internal sealed partial class BossAttacks : FighterBase {
         }
     }
 
-    private IEnumerable<int> RecoverRoutine() {
+    private IEnumerable<int> UltimateLevel1Routine() {
         BodyBoxes = new Rectangle[] { new Rectangle(-6, -19, 14, 19) };
         HurtBoxes = new Rectangle[] {
             new Rectangle(4, -17, 10, 17),
@@ -672,7 +672,7 @@ internal sealed partial class BossAttacks : FighterBase {
         }
     }
 
-    private IEnumerable<int> BurstAttack() {
+    private IEnumerable<int> UltimateLevel2Routine() {
         BodyBoxes = new Rectangle[] { new Rectangle(-6, -19, 14, 19) };
         HurtBoxes = new Rectangle[] {
             new Rectangle(4, -17, 10, 17),
@@ -706,7 +706,7 @@ internal sealed partial class BossAttacks : FighterBase {
                 yield break;
             }
             if (Renderer.IsFinished()) {
-                AddCoroutine(Stun());
+                AddCoroutine(Airborne());
                 Combo = 0;
                 yield break;
             }

@@ -26,19 +26,19 @@ internal sealed partial class Creature : Actor {
                     if (AheadCount > 0 ^ Actor.Rng.Next(8) == 0 && ElapsedTicks > minTicks && Actor.Rng.Next(35 / speed) == 0)
                         next = walk_beh();
                     else if (BehindCount > 0 && ElapsedTicks > minTicks && Actor.Rng.Next(90 / speed) == 0)
-                        next = void_up_beh();
+                        next = turn_beh();
                 } else if (CloseRangeCount > 0 && ElapsedTicks > minTicks && Actor.Rng.Next(60 / speed) == 0)
-                    next = ic_beh();
+                    next = slam_beh();
                 else if ((CloseRangeCount > 0 || NearCount > 0) && ElapsedTicks > minTicks && Actor.Rng.Next(120 / speed) == 0)
-                    next = ooze_beh();
+                    next = shockwave_beh();
                 else if (MidRangeCount > 0 && ElapsedTicks > minTicks && Actor.Rng.Next(60 / speed) == 0)
-                    next = ws_beh();
+                    next = sweep_beh();
                 else if (ElapsedTicks > minTicks && Actor.Rng.Next(180 * (fighters + 1) / speed) == 0)
                     next = shoot_beh();
                 else if (ElapsedTicks > minTicks && Actor.Rng.Next(AheadCount == 0 ? 450 : 90) == 0)
                     next = walk_beh();
                 else if (BehindCount > 0 && ElapsedTicks > minTicks && Actor.Rng.Next((AheadCount > 0 ? 30 : 10) / speed) == 0)
-                    next = void_up_beh();
+                    next = turn_beh();
                 if (next != null) {
                     AddCoroutine(next);
                     WalkTicks = 0;
@@ -48,7 +48,7 @@ internal sealed partial class Creature : Actor {
             }
         }
 
-        private IEnumerable<int> jmp_beh() {
+        private IEnumerable<int> intro_beh() {
             BodyBoxes = new Microsoft.Xna.Framework.Rectangle[4];
             BodyBoxes[0] = new Microsoft.Xna.Framework.Rectangle(11, -106, 56, 28);
             BodyBoxes[1] = new Microsoft.Xna.Framework.Rectangle(-15, -78, 66, 43);
@@ -70,7 +70,7 @@ internal sealed partial class Creature : Actor {
             }
         }
 
-        private IEnumerable<int> void_beh() {
+        private IEnumerable<int> defeat_beh() {
             BodyBoxes = new Microsoft.Xna.Framework.Rectangle[4];
             BodyBoxes[0] = new Microsoft.Xna.Framework.Rectangle(11, -106, 56, 28);
             BodyBoxes[1] = new Microsoft.Xna.Framework.Rectangle(-15, -78, 66, 43);
@@ -88,7 +88,7 @@ internal sealed partial class Creature : Actor {
             }
         }
 
-        private IEnumerable<int> void_up_beh() {
+        private IEnumerable<int> turn_beh() {
             HurtBoxes = null;
             Renderer = new AnimationModifierTracker(GetSpriteId() + 4);
             while (true) {
@@ -198,7 +198,7 @@ internal sealed partial class Creature : Actor {
             }
         }
 
-        private IEnumerable<int> ws_beh() {
+        private IEnumerable<int> sweep_beh() {
             BodyBoxes = new Microsoft.Xna.Framework.Rectangle[4];
             BodyBoxes[0] = new Microsoft.Xna.Framework.Rectangle(23, -78, 56, 28);
             BodyBoxes[1] = new Microsoft.Xna.Framework.Rectangle(-15, -75, 66, 43);
@@ -272,7 +272,7 @@ internal sealed partial class Creature : Actor {
             }
         }
 
-        private IEnumerable<int> ic_beh() {
+        private IEnumerable<int> slam_beh() {
             BodyBoxes = new Microsoft.Xna.Framework.Rectangle[4];
             BodyBoxes[0] = new Microsoft.Xna.Framework.Rectangle(15, -86, 56, 28);
             BodyBoxes[1] = new Microsoft.Xna.Framework.Rectangle(-19, -77, 66, 43);
@@ -395,7 +395,7 @@ internal sealed partial class Creature : Actor {
             }
         }
 
-        private IEnumerable<int> ooze_beh() {
+        private IEnumerable<int> shockwave_beh() {
             BodyBoxes = new Microsoft.Xna.Framework.Rectangle[4];
             BodyBoxes[0] = new Microsoft.Xna.Framework.Rectangle(20, -92, 56, 28);
             BodyBoxes[1] = new Microsoft.Xna.Framework.Rectangle(-15, -78, 66, 43);

@@ -28,12 +28,12 @@ internal abstract class FighterBase : Entity
     protected abstract IEnumerable<int> Idle();
     protected abstract IEnumerable<int> Walk();
     protected abstract IEnumerable<int> Jump();
-    protected abstract IEnumerable<int> Stun();
+    protected abstract IEnumerable<int> Airborne();
     protected abstract IEnumerable<int> GroundHit();
     protected abstract IEnumerable<int> Launched();
-    protected abstract IEnumerable<int> HitStun();
-    protected abstract IEnumerable<int> Evade();
-    protected abstract IEnumerable<int> Flinch();
+    protected abstract IEnumerable<int> Tumble();
+    protected abstract IEnumerable<int> Knockdown();
+    protected abstract IEnumerable<int> Defeated();
 
     protected FighterBase() {
         int health = 500;
@@ -209,7 +209,7 @@ internal abstract class FighterBase : Entity
 
         this.Coroutines.Clear();
         if (stun) {
-            this.AddCoroutine(HitStun());
+            this.AddCoroutine(Tumble());
         }
         else if (Displacement.Y < 0f) {
             this.AddCoroutine(Launched());

@@ -51,7 +51,7 @@ public class BattleTests
     }
 
     [Theory]
-    [InlineData(0, "void_beh", "walk_beh", "void_up_beh", "ic_beh", "ooze_beh", "ws_beh", "shoot_beh", "DropRoutine", "ChaseRoutine", "CloseRangeAttack", "ProjectileVolleyRoutine")]
+    [InlineData(0, "defeat_beh", "walk_beh", "turn_beh", "slam_beh", "shockwave_beh", "sweep_beh", "shoot_beh", "DropRoutine", "ChaseRoutine", "CloseRangeAttack", "ProjectileVolleyRoutine")]
     [InlineData(1, "DefeatRoutine", "StompRoutine", "DashRoutine", "ApproachRoutine", "SlamRoutine", "SwoopRoutine", "ChargeRoutine", "VolleyRoutine", "ArcBurstRoutine")]
     [InlineData(2, "HiddenWaitSequence", "ArmoredAheadFallbackIterator", "MiddleIterator", "LeadingIterator", "AttackSequence", "RearIterator", "CloseTargetIterator", "HighTargetIterator", "SlamAttackRoutine", "SweepAttackRoutine", "RadialBurstRoutine")]
     public void BossUsesEachOfItsAttacksHurtsThePlayerAndFallsAtZeroHealth(int beaten, string defeat, params string[] attacks)
@@ -111,15 +111,15 @@ public class BattleTests
             // Far from the boss
             Place(player, -1000);
             fixture.Step(1, Keys.V);
-            Assert.Equal("RecoverAttack", Routine(player));
+            Assert.Equal("TacticalRoutine", Routine(player));
             fixture.Step(60);
             Assert.False(player.TacticalReady());
             fixture.Step(1, Keys.V);
-            Assert.NotEqual("RecoverAttack", Routine(player));
+            Assert.NotEqual("TacticalRoutine", Routine(player));
             fixture.Step(150);
             Assert.True(player.TacticalReady());
             fixture.Step(1, Keys.V);
-            Assert.Equal("RecoverAttack", Routine(player));
+            Assert.Equal("TacticalRoutine", Routine(player));
         });
     }
 
@@ -152,7 +152,7 @@ public class BattleTests
             FighterBase player = Field<FighterBase>(battle, "player");
             player.ApplyHitReaction(Field<Actor>(battle, "boss"), new Combatant { Id = 10000, Offset = new Vector2(0, 0.7f) }, new List<Entity>());
             fixture.Step(60);
-            Assert.Equal("FinisherAttack", Routine(player));
+            Assert.Equal("DefeatedRoutine", Routine(player));
             fixture.Step(60);
             Assert.IsType<ResultFadeScene>(fixture.Game.GetScene());
         });
