@@ -31,7 +31,7 @@ internal sealed partial class Boss : Actor
         return Rng.Next(300) == 0;
     }
 
-    private IEnumerable<int> IdleActionSequence()
+    private IEnumerable<int> ChooseActionSequence()
     {
         BodyBoxes = StandingBodyBoxes();
         HurtBoxes = null;
@@ -49,22 +49,22 @@ internal sealed partial class Boss : Actor
             if (behindStreak == 0 && closeStreak == 0 && highNearStreak == 0 && inRangeStreak == 0)
             {
                 if (waited && Rng.Next(60 / pace) == 0)
-                    next = ArmoredAheadFallbackSource();
+                    next = PillarSequence();
                 else if (waited && Rng.Next(75 / pace) == 0)
-                    next = aheadStreak == 0 ^ Rng.Next(8) == 0 ? CloseTargetSource() : ArmoredSource();
+                    next = aheadStreak == 0 ^ Rng.Next(8) == 0 ? WalkBackStartSequence() : WalkForwardStartSequence();
             }
             else if (behindStreak > 0 && waited && Rng.Next(30 / pace) == 0)
-                next = MiddleSource();
+                next = TurnSlamSequence();
             else if (highNearStreak > 0 && waited && Rng.Next(60 / pace) == 0)
-                next = LeadingSource();
+                next = WaveSequence();
             else if (closeStreak > 0 && waited && Rng.Next(60 / pace) == 0)
-                next = TrailingSource();
+                next = SweepSequence();
             else if (waited && Rng.Next(180 / pace) == 0)
-                next = ArmoredAheadFallbackSource();
+                next = PillarSequence();
             else if (inRangeStreak > 0 && waited && Rng.Next(180 / pace) == 0)
-                next = RearSource();
+                next = CannonSequence();
             else if (waited && Rng.Next(90) == 0)
-                next = aheadStreak == 0 ^ Rng.Next(8) == 0 ? CloseTargetSource() : ArmoredSource();
+                next = aheadStreak == 0 ^ Rng.Next(8) == 0 ? WalkBackStartSequence() : WalkForwardStartSequence();
 
             if (next != null)
             {
@@ -93,7 +93,7 @@ internal sealed partial class Boss : Actor
         AddCoroutine(BuildPhaseOne());
     }
 
-    private IEnumerable<int> HiddenWaitSequence()
+    private IEnumerable<int> DefeatSequence()
     {
         BodyBoxes = StandingBodyBoxes();
         HurtBoxes = null;
@@ -107,7 +107,7 @@ internal sealed partial class Boss : Actor
         }
     }
 
-    private IEnumerable<int> HighTargetIterator()
+    private IEnumerable<int> WalkForwardSequence()
     {
         Renderer = new AnimationModifierTracker(GetSpriteId() + 4);
         bool readyToStop = false;
@@ -123,7 +123,7 @@ internal sealed partial class Boss : Actor
                 if (readyToStop && Renderer.FrameIndex() == 0)
                 {
                     Renderer = new AnimationModifierTracker(GetSpriteId() + 5);
-                    AddCoroutine(ArmoredAheadSource());
+                    AddCoroutine(WalkEndSequence());
                     yield break;
                 }
             }
@@ -133,7 +133,7 @@ internal sealed partial class Boss : Actor
         }
     }
 
-    private IEnumerable<int> ArmoredIterator()
+    private IEnumerable<int> WalkForwardStartSequence()
     {
         Renderer = new AnimationModifierTracker(GetSpriteId() + 3);
         while (true)
@@ -145,10 +145,10 @@ internal sealed partial class Boss : Actor
                 break;
             yield return 0;
         }
-        AddCoroutine(HighTargetSource());
+        AddCoroutine(WalkForwardSequence());
     }
 
-    private IEnumerable<int> CloseTargetIterator()
+    private IEnumerable<int> WalkBackStartSequence()
     {
         Renderer = new AnimationModifierTracker(GetSpriteId() + 6);
         while (true)
@@ -162,10 +162,10 @@ internal sealed partial class Boss : Actor
                 break;
             yield return 0;
         }
-        AddCoroutine(FarTargetSource());
+        AddCoroutine(WalkBackSequence());
     }
 
-    private IEnumerable<int> FarTargetIterator()
+    private IEnumerable<int> WalkBackSequence()
     {
         Renderer = new AnimationModifierTracker(GetSpriteId() + 7);
         bool readyToStop = false;
@@ -181,7 +181,7 @@ internal sealed partial class Boss : Actor
                 if (readyToStop && Renderer.FrameIndex() == 0)
                 {
                     Renderer = new AnimationModifierTracker(GetSpriteId() + 8);
-                    AddCoroutine(ArmoredAheadSource());
+                    AddCoroutine(WalkEndSequence());
                     yield break;
                 }
             }
@@ -191,7 +191,7 @@ internal sealed partial class Boss : Actor
         }
     }
 
-    private IEnumerable<int> ArmoredAheadIterator()
+    private IEnumerable<int> WalkEndSequence()
     {
         while (true)
         {
@@ -204,7 +204,7 @@ internal sealed partial class Boss : Actor
         AddCoroutine(BuildPhaseOne());
     }
 
-    private IEnumerable<int> ArmoredAheadFallbackIterator()
+    private IEnumerable<int> PillarSequence()
     {
         Renderer = new AnimationModifierTracker(GetSpriteId() + 11);
         FighterBase target = Entity.EntityList.First(IsFighter) as FighterBase;
@@ -225,7 +225,7 @@ internal sealed partial class Boss : Actor
         AddCoroutine(BuildPhaseOne());
     }
 
-    private IEnumerable<int> AttackSequence()
+    private IEnumerable<int> SweepSequence()
     {
         BodyBoxes = StandingBodyBoxes();
         HurtBoxes = null;
@@ -268,7 +268,7 @@ internal sealed partial class Boss : Actor
         AddCoroutine(BuildPhaseOne());
     }
 
-    private IEnumerable<int> MiddleIterator()
+    private IEnumerable<int> TurnSlamSequence()
     {
         BodyBoxes = StandingBodyBoxes();
         HurtBoxes = null;
@@ -344,7 +344,7 @@ internal sealed partial class Boss : Actor
         AddCoroutine(BuildPhaseOne());
     }
 
-    private IEnumerable<int> LeadingIterator()
+    private IEnumerable<int> WaveSequence()
     {
         BodyBoxes = StandingBodyBoxes();
         HitBoxes = StandingHitBoxes();
@@ -407,7 +407,7 @@ internal sealed partial class Boss : Actor
         return (IsFacingRight() ? 1 : -1) * (aim - baseAim) * 360f / (float)(Math.PI * 2);
     }
 
-    private IEnumerable<int> RearIterator()
+    private IEnumerable<int> CannonSequence()
     {
         BodyBoxes = StandingBodyBoxes();
         HitBoxes = StandingHitBoxes();
@@ -435,7 +435,7 @@ internal sealed partial class Boss : Actor
         {
             if (tick % 2 == 0)
             {
-                IEnumerable<Entity> targets = Entity.EntityList.Where(IsArmoredAhead);
+                IEnumerable<Entity> targets = Entity.EntityList.Where(IsFighterAhead);
                 if (targets.Count() > 0)
                 {
                     FighterBase target = targets.First() as FighterBase;
@@ -452,7 +452,7 @@ internal sealed partial class Boss : Actor
             yield return 0;
         }
 
-        if (Entity.EntityList.Where(IsAheadOrNotArmored).Count() > 0)
+        if (Entity.EntityList.Where(IsAheadOrNotFighter).Count() > 0)
         {
             for (int tick = 0; tick < 8; tick++)
             {
@@ -485,10 +485,10 @@ internal sealed partial class Boss : Actor
             }
         }
         isBusy = false;
-        AddCoroutine(FinalSource());
+        AddCoroutine(CannonRecoverySequence());
     }
 
-    private IEnumerable<int> FinalIterator()
+    private IEnumerable<int> CannonRecoverySequence()
     {
         BodyBoxes = StandingBodyBoxes();
         HitBoxes = StandingHitBoxes();

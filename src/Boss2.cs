@@ -29,7 +29,7 @@ internal sealed partial class Boss2 : Actor
             {
                 if (TargetBehind > 0 && ElapsedTicks > delay && Rng.Next((int)(50f * rate)) == 0)
                 {
-                    AddCoroutine(StompRoutine());
+                    AddCoroutine(TurnAroundRoutine());
                     break;
                 }
                 if (TargetAhead > 0 && ElapsedTicks > delay && Rng.Next(50) == 0)
@@ -39,7 +39,7 @@ internal sealed partial class Boss2 : Actor
                 }
                 if (TargetAhead > 0 && ElapsedTicks > delay && Rng.Next(450) == 0)
                 {
-                    AddCoroutine(ApproachRoutine());
+                    AddCoroutine(RetreatRoutine());
                     break;
                 }
             }
@@ -47,7 +47,7 @@ internal sealed partial class Boss2 : Actor
             {
                 if (TargetBehind > 0 && ElapsedTicks > delay && Rng.Next((int)(4f * rate)) == 0)
                 {
-                    AddCoroutine(StompRoutine());
+                    AddCoroutine(TurnAroundRoutine());
                     break;
                 }
                 if (TargetNear > 0 && ElapsedTicks > delay && Rng.Next((int)(90f * rate)) == 0)
@@ -80,7 +80,7 @@ internal sealed partial class Boss2 : Actor
                 }
                 if (TargetAhead > 0 && ElapsedTicks > delay && Rng.Next(600) == 0)
                 {
-                    AddCoroutine(ApproachRoutine());
+                    AddCoroutine(RetreatRoutine());
                     break;
                 }
                 if (was_charged && ChargeCooldown == 0 && ElapsedTicks > delay && Rng.Next(120) == 0)
@@ -191,7 +191,7 @@ internal sealed partial class Boss2 : Actor
         }
     }
 
-    private IEnumerable<int> ApproachRoutine()
+    private IEnumerable<int> RetreatRoutine()
     {
         BodyBoxes = new Rectangle[] { new Rectangle(-25, -105, 54, 100) };
         HitBoxes = new Rectangle[] { new Rectangle(-11, -84, 28, 63) };
@@ -216,7 +216,7 @@ internal sealed partial class Boss2 : Actor
         }
     }
 
-    private IEnumerable<int> StompRoutine()
+    private IEnumerable<int> TurnAroundRoutine()
     {
         BodyBoxes = new Rectangle[] { new Rectangle(-25, -105, 54, 100) };
         HitBoxes = new Rectangle[] { new Rectangle(-11, -84, 28, 63) };
@@ -264,7 +264,7 @@ internal sealed partial class Boss2 : Actor
 
             if ((target.GetRoundedPosition().X > Position.X) != IsFacingRight())
             {
-                AddCoroutine(PounceRoutine(target));
+                AddCoroutine(SwoopTurnRoutine(target));
                 turned = true;
                 break;
             }
@@ -310,7 +310,7 @@ internal sealed partial class Boss2 : Actor
 
             if ((target.GetRoundedPosition().X > Position.X) != IsFacingRight())
             {
-                AddCoroutine(PounceRoutine(target));
+                AddCoroutine(SwoopTurnRoutine(target));
                 turned = true;
                 break;
             }
@@ -385,7 +385,7 @@ internal sealed partial class Boss2 : Actor
         }
     }
 
-    private IEnumerable<int> PounceRoutine(FighterBase target)
+    private IEnumerable<int> SwoopTurnRoutine(FighterBase target)
     {
         BodyBoxes = new Rectangle[] { new Rectangle(-25, -105, 54, 100) };
         HitBoxes = new Rectangle[] { new Rectangle(-11, -84, 28, 63) };

@@ -52,8 +52,8 @@ public class BattleTests
 
     [Theory]
     [InlineData(0, "defeat_beh", "walk_beh", "turn_beh", "slam_beh", "shockwave_beh", "sweep_beh", "shoot_beh", "DropRoutine", "ChaseRoutine", "CloseRangeAttack", "ProjectileVolleyRoutine")]
-    [InlineData(1, "DefeatRoutine", "StompRoutine", "DashRoutine", "ApproachRoutine", "SlamRoutine", "SwoopRoutine", "ChargeRoutine", "VolleyRoutine", "ArcBurstRoutine")]
-    [InlineData(2, "HiddenWaitSequence", "ArmoredAheadFallbackIterator", "MiddleIterator", "LeadingIterator", "AttackSequence", "RearIterator", "CloseTargetIterator", "HighTargetIterator", "SlamAttackRoutine", "SweepAttackRoutine", "RadialBurstRoutine")]
+    [InlineData(1, "DefeatRoutine", "TurnAroundRoutine", "DashRoutine", "RetreatRoutine", "SlamRoutine", "SwoopRoutine", "ChargeRoutine", "VolleyRoutine", "ArcBurstRoutine")]
+    [InlineData(2, "DefeatSequence", "PillarSequence", "TurnSlamSequence", "WaveSequence", "SweepSequence", "CannonSequence", "WalkBackStartSequence", "WalkForwardSequence", "SlamAttackRoutine", "SweepAttackRoutine", "RadialBurstRoutine")]
     public void BossUsesEachOfItsAttacksHurtsThePlayerAndFallsAtZeroHealth(int beaten, string defeat, params string[] attacks)
     {
         fixture.Run(() =>
