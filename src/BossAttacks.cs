@@ -16,13 +16,13 @@ internal sealed partial class BossAttacks : FighterBase
         this.AddCoroutine(this.Idle());
     }
 
-    protected override float AnimationSpeed { get { return .7f; } }
+    protected override float JumpSquatFriction { get { return .7f; } }
 
-    protected override int power_cooldown_frames    { get { return 150; } }
+    protected override int tactical_cooldown_frames { get { return 150; } }
     protected override int mobility_cooldown_frames { get { return 90; } }
     protected override int ult_cooldown_frames      { get { return 300; } }
-    protected override float fall_acceleration { get { return 2.5f; } }
-    protected override float dash_speed        { get { return 2.5f; } }
+    protected override float jump_speed        { get { return 2.5f; } }
+    protected override float walk_speed        { get { return 2.5f; } }
     protected override float frict_factor      { get { return .75f; } }
 
     public override void Update()

@@ -52,7 +52,7 @@ internal sealed partial class BossAttacks : FighterBase {
                 HitBoxes = BodyBoxes;
             }
             FlashTimer = 1;
-            Displacement.X *= AnimationSpeed;
+            Displacement.X *= JumpSquatFriction;
             TryLand();
             yield return 0;
         }
@@ -63,7 +63,7 @@ internal sealed partial class BossAttacks : FighterBase {
         else {
             Displacement = new Vector2(0f, -8f);
         }
-        Combo = Input.IsHeld(Buttons.Jump) ? 6 : 0;
+        JumpHoldFrames = Input.IsHeld(Buttons.Jump) ? 6 : 0;
         AddCoroutine(Airborne());
         FlashTimer = 10;
         guardFrames = 4;
@@ -103,9 +103,9 @@ internal sealed partial class BossAttacks : FighterBase {
                 yield return 0;
             if (!ActionTaken && TryAerialAction())
                 yield break;
-            if (Combo > 0) {
-                Combo--;
-                if (Combo <= 0 || !Input.IsHeld(Buttons.Jump))
+            if (JumpHoldFrames > 0) {
+                JumpHoldFrames--;
+                if (JumpHoldFrames <= 0 || !Input.IsHeld(Buttons.Jump))
                     Momentum = new Vector2(0f, 0.7f);
                 else
                     Displacement.Y = -8f;
@@ -132,7 +132,7 @@ internal sealed partial class BossAttacks : FighterBase {
             while (IsLocked())
                 yield return 0;
             if (StunTimer == 0) {
-                Combo = 0;
+                JumpHoldFrames = 0;
                 AddCoroutine(Airborne());
                 yield break;
             }
@@ -228,7 +228,7 @@ internal sealed partial class BossAttacks : FighterBase {
             }
             if (Renderer.IsFinished()) {
                 AddCoroutine(Airborne());
-                Combo = 0;
+                JumpHoldFrames = 0;
                 yield break;
             }
             if (Renderer.FrameIndex() < 1) {
@@ -332,7 +332,7 @@ internal sealed partial class BossAttacks : FighterBase {
             }
             if (Renderer.IsFinished()) {
                 AddCoroutine(Airborne());
-                Combo = 0;
+                JumpHoldFrames = 0;
                 yield break;
             }
             if (Renderer.FrameIndex() < 3)
@@ -359,7 +359,7 @@ internal sealed partial class BossAttacks : FighterBase {
                 HitBoxes = BodyBoxes;
             }
             FlashTimer = 1;
-            Displacement.X *= AnimationSpeed;
+            Displacement.X *= JumpSquatFriction;
             TryLand();
             yield return 0;
         }
@@ -370,7 +370,7 @@ internal sealed partial class BossAttacks : FighterBase {
         else {
             Displacement = new Vector2(0f, -8f);
         }
-        Combo = Input.IsHeld(Buttons.Jump) ? 6 : 0;
+        JumpHoldFrames = Input.IsHeld(Buttons.Jump) ? 6 : 0;
         AddCoroutine(Airborne());
         FlashTimer = 10;
         guardFrames = 4;
@@ -514,7 +514,7 @@ internal sealed partial class BossAttacks : FighterBase {
                 yield break;
             }
             if (Renderer.IsFinished()) {
-                Combo = 0;
+                JumpHoldFrames = 0;
                 AddCoroutine(Airborne());
                 yield break;
             }
@@ -623,7 +623,7 @@ internal sealed partial class BossAttacks : FighterBase {
                 yield break;
             }
             if (Renderer.IsFinished()) {
-                Combo = 0;
+                JumpHoldFrames = 0;
                 AddCoroutine(Airborne());
                 yield break;
             }
@@ -707,7 +707,7 @@ internal sealed partial class BossAttacks : FighterBase {
             }
             if (Renderer.IsFinished()) {
                 AddCoroutine(Airborne());
-                Combo = 0;
+                JumpHoldFrames = 0;
                 yield break;
             }
             if (Renderer.FrameIndex() < 1) {

@@ -12,18 +12,18 @@ internal abstract class FighterBase : Entity
     protected bool InputPending;
     protected bool ActionTaken;
     protected bool PhysicsStepped;
-    protected int Combo;
+    protected int JumpHoldFrames;
 
     private Vector2 block_pos;
 
     protected int TacticalCooldown, MobilityCooldown, UltCooldown;
 
-    protected abstract float AnimationSpeed { get; }
-    protected abstract int power_cooldown_frames { get; }
+    protected abstract float JumpSquatFriction { get; }
+    protected abstract int tactical_cooldown_frames { get; }
     protected abstract int mobility_cooldown_frames { get; }
     protected abstract int ult_cooldown_frames { get; }
-    protected abstract float fall_acceleration { get; }
-    protected abstract float dash_speed { get; }
+    protected abstract float jump_speed { get; }
+    protected abstract float walk_speed { get; }
     protected abstract float frict_factor { get; }
     protected abstract IEnumerable<int> Idle();
     protected abstract IEnumerable<int> Walk();
@@ -49,8 +49,8 @@ internal abstract class FighterBase : Entity
     public bool MobilityReady() { return MobilityCooldown <= 0; }
     public bool UltReady() { return UltCooldown <= 0; }
     protected float Friction() { return frict_factor; }
-    protected float WalkSpeed() { return dash_speed; }
-    protected float JumpSpeed() { return fall_acceleration; }
+    protected float WalkSpeed() { return walk_speed; }
+    protected float JumpSpeed() { return jump_speed; }
     internal static string StateName(FighterState s) {
         switch (s) {
         case FighterState.stand_n:
@@ -82,7 +82,7 @@ internal abstract class FighterBase : Entity
             UltCooldown--;
     }
     protected void StartTacticalCooldown() {
-        TacticalCooldown = this.power_cooldown_frames;
+        TacticalCooldown = this.tactical_cooldown_frames;
     }
     protected void StartMobilityCooldown() {
         MobilityCooldown = this.mobility_cooldown_frames;
@@ -114,11 +114,11 @@ internal abstract class FighterBase : Entity
     protected void ApplyMovementInput(bool on_ground) {
         if (on_ground) {
             if (Input.IsHeld(Buttons.Right) || Input.IsHeld(Buttons.Left)) {
-                if (Math.Abs(Displacement.X) < dash_speed) {
+                if (Math.Abs(Displacement.X) < walk_speed) {
                     Displacement.X = (float)Additional_Math.double_closer(Displacement.X, (Input.IsHeld(Buttons.Right) ?
-                        1 : -1) * dash_speed, .2f);
+                        1 : -1) * walk_speed, .2f);
                 }
-                else if (Math.Abs(Displacement.X) > dash_speed) {
+                else if (Math.Abs(Displacement.X) > walk_speed) {
                     Displacement.X = (float)Additional_Math.double_closer(Displacement.X, 0, .1f);
                 }
             }
