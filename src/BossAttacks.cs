@@ -1,8 +1,6 @@
 using Microsoft.Xna.Framework;
-using System;
 using System.Collections.Generic;
 using Boss_Fighter;
-using YetiLibrary;
 
 internal sealed partial class BossAttacks : FighterBase
 {

@@ -1,10 +1,5 @@
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-using System.IO.IsolatedStorage;
-using System.Xml.Serialization;
-using System.Security.Cryptography;
 
 class AnimatedBanner : BossPresentation {
     int blink = 0;

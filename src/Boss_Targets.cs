@@ -23,8 +23,8 @@ internal sealed partial class Boss : Actor {
     }
     public override void Update()
     {
-        var fighters = Entity.EntityList.Where(new Func<Entity, bool>(IsFighter));
-        var ahead = fighters.Where(new Func<Entity, bool>(IsAhead));
+        var fighters = Entity.EntityList.Where(IsFighter);
+        var ahead = fighters.Where(IsAhead);
 
         if (ahead.Count() > 0) aheadStreak++;
         else aheadStreak = 0;
@@ -32,9 +32,9 @@ internal sealed partial class Boss : Actor {
         if (fighters.Count() - ahead.Count() > 0) behindStreak++;
         else behindStreak = 0;
 
-        bool highNear = ahead.Any(new Func<Entity, bool>(IsHighAndNear));
-        bool close = ahead.Any(new Func<Entity, bool>(IsClose));
-        bool inRange = ahead.Any(new Func<Entity, bool>(IsInRange));
+        bool highNear = ahead.Any(IsHighAndNear);
+        bool close = ahead.Any(IsClose);
+        bool inRange = ahead.Any(IsInRange);
 
         if (highNear) highNearStreak++;
         else highNearStreak = 0;
@@ -55,12 +55,12 @@ internal sealed partial class Boss : Actor {
             return entity.GetRoundedPosition().X > Position.X;
     }
     bool IsHighAndNear(Entity entity) {
-        return entity.GetRoundedPosition().Y > -60f && System.Math.Abs(this.GetRoundedPosition().X - entity.GetRoundedPosition().X) < 150f;
+        return entity.GetRoundedPosition().Y > -60f && Math.Abs(this.GetRoundedPosition().X - entity.GetRoundedPosition().X) < 150f;
     }
     bool IsClose(Entity entity) {
-        return System.Math.Abs(this.GetRoundedPosition().X - entity.GetRoundedPosition().X) < 80f;
+        return Math.Abs(this.GetRoundedPosition().X - entity.GetRoundedPosition().X) < 80f;
     }
     bool IsInRange(Entity entity) {
-        return System.Math.Abs(this.GetRoundedPosition().X - entity.GetRoundedPosition().X) < 500f;
+        return Math.Abs(this.GetRoundedPosition().X - entity.GetRoundedPosition().X) < 500f;
     }
 }

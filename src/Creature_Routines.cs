@@ -381,7 +381,7 @@ internal sealed partial class Creature : Actor {
                             break;
                         case 5:
                             var shot = BossAttacks2.CreateAimedShot(Position + new Microsoft.Xna.Framework.Vector2((IsFacingRight() ? 1 : -1) * -53, -86), target, IsFacingRight());
-                            Entity.EntitySet.Add((Entity)shot);
+                            Entity.EntitySet.Add(shot);
                             break;
                         case 24:
                             BodyBoxes = new Microsoft.Xna.Framework.Rectangle[4];
@@ -420,7 +420,7 @@ internal sealed partial class Creature : Actor {
                             Position.X += (IsFacingRight() ? 1 : -1) * -25;
                             break;
                         case 10:
-                            Entity.EntitySet.Add((Entity)BossAttacks2.CreateShockwave(Position + new Microsoft.Xna.Framework.Vector2((IsFacingRight() ? 1 : -1) * 100, 0f), IsFacingRight()));
+                            Entity.EntitySet.Add(BossAttacks2.CreateShockwave(Position + new Microsoft.Xna.Framework.Vector2((IsFacingRight() ? 1 : -1) * 100, 0f), IsFacingRight()));
                             BodyBoxes = new Microsoft.Xna.Framework.Rectangle[4];
                             BodyBoxes[0] = new Microsoft.Xna.Framework.Rectangle(49, -47, 56, 38);
                             BodyBoxes[1] = new Microsoft.Xna.Framework.Rectangle(-14, -67, 66, 55);

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Microsoft.Xna.Framework;
 using Boss_Fighter;
 using YetiLibrary;
@@ -229,7 +228,7 @@ internal abstract class FighterBase : Entity
         if (!IsInvulnerable()) {
             foreach (Entity other in characters) {
                 bool left;
-                if (other is Actor && other != (this as Entity) &&
+                if (other is Actor && other != this &&
                     !other.IsInvulnerable() && this.AnyPolygonOverlaps(GetHitPolygons(), other.GetHitPolygons())) {
                     if (Math.Abs(GetRoundedPosition().X - other.GetRoundedPosition().X) < .001f) {
                         if (Math.Abs(PreviousPosition.X - other.GetPreviousPosition().X) < .001f) {

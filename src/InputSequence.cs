@@ -1,9 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
-using FEXNA_Library;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
 using Boss_Fighter;
 
 class InputSequence {
