@@ -599,7 +599,7 @@ public sealed class AudioManager {
             else
                 new_se.Dispose();
         }
-        if (slot.Enabled)
+        if (slot.DisposeEffect)
             slot.Effect.Dispose();
     }
 
@@ -622,7 +622,7 @@ public sealed class AudioManager {
             SystemSound = null;
             SystemSoundLooped = false;
         }
-        if (slot.Enabled) {
+        if (slot.DisposeEffect) {
             slot.Effect.Dispose();
         }
     }
@@ -752,7 +752,7 @@ public sealed class AudioManager {
                 PausedBgm.Pause();
             BgmPausedForMe = true;
         }
-        if (slot.Enabled) {
+        if (slot.DisposeEffect) {
             slot.Effect.Dispose();
         }
     }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using FEXNA_Library;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -58,7 +57,7 @@ public static class BattleFrameExtensions {
         Vector2 part_loc = anim_data.image_location(anim_index, frame_index, image_index);
         Vector2 part_scale = anim_data.image_scale(anim_index, frame_index, image_index);
         float part_opacity = (float)anim_data.image_opacity(anim_index, frame_index, image_index) / 255 * ((float)opacity / 255);
-        float part_rotation = (float)anim_data.image_rotation(anim_index, frame_index, image_index) / 180 * (float)Math.PI;
+        float part_rotation = anim_data.image_rotation(anim_index, frame_index, image_index) / 180 * (float)Math.PI;
 
         // Blend Mode
         int blend;

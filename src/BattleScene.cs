@@ -138,14 +138,14 @@ sealed class BattleScene : ModeBase
                 obj.Update();
 
             // Objects spawned during the frame are collected here and updated as well.
-            HashSet<Entity> new_garbage = new HashSet<Entity>();
-            Entity.SetEntitySet(new_garbage);
-            foreach (Entity garb in entities)
-                garb.UpdateFrame();
-            while (new_garbage.Count > 0)
+            HashSet<Entity> spawned = new HashSet<Entity>();
+            Entity.SetEntitySet(spawned);
+            foreach (Entity obj in entities)
+                obj.UpdateFrame();
+            while (spawned.Count > 0)
             {
-                HashSet<Entity> new_objects = new HashSet<Entity>(new_garbage);
-                new_garbage.Clear();
+                HashSet<Entity> new_objects = new HashSet<Entity>(spawned);
+                spawned.Clear();
                 foreach (Entity obj in new_objects)
                 {
                     AddEntity(obj);
@@ -265,11 +265,11 @@ sealed class BattleScene : ModeBase
     public override void DrawLayers(SpriteBatch spriteBatch, GraphicsDevice graphics,
         List<RenderTarget2D> rt)
     {
-        Vector2 offseto = -get_offset();
+        Vector2 scroll = -get_offset();
         // Draw the combat area.
         spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend,
             SamplerState.PointClamp, null, null);
-        presentation.Draw(spriteBatch, offseto + new Vector2(-240, -162));
+        presentation.Draw(spriteBatch, scroll + new Vector2(-240, -162));
         if (ShowOverlay)
             spriteBatch.Draw(ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626430177)), new Vector2(0, 0),
                 new Rectangle?(ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626430177)).Bounds),
@@ -281,10 +281,10 @@ sealed class BattleScene : ModeBase
             SamplerState.PointClamp, null, null);
         player_bar.Draw(spriteBatch);
         boss_bar.Draw(spriteBatch);
-        foreach (Sprite unSp in Frames)
-            unSp.draw(spriteBatch);
-        foreach (Text_Sprite unSp in Labels)
-            unSp.draw(spriteBatch);
+        foreach (Sprite frame in Frames)
+            frame.draw(spriteBatch);
+        foreach (Text_Sprite text in Labels)
+            text.draw(spriteBatch);
         history.DrawHistory(spriteBatch);
         if (fadeFrames > 0)
             spriteBatch.Draw(ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626430177)), new Vector2(0, 0),
@@ -312,19 +312,19 @@ sealed class BattleScene : ModeBase
     }
     protected void DrawEffects(SpriteBatch spriteBatch)
     {
-        Vector2 tru_loc = get_offset();
+        Vector2 camera = get_offset();
         boss.ConfigureEffect(EffectCache.GetPaletteEffect());
         spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend,
             SamplerState.PointClamp, null, null, EffectCache.GetPaletteEffect());
         boss.DrawPaletted(spriteBatch, EffectCache.GetPaletteEffect());
-        boss.DrawSprite(spriteBatch, tru_loc);
+        boss.DrawSprite(spriteBatch, camera);
         spriteBatch.End();
 
         player.ConfigureEffect(EffectCache.GetPaletteEffect());
         spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend,
             SamplerState.PointClamp, null, null, EffectCache.GetPaletteEffect());
         player.DrawPaletted(spriteBatch, EffectCache.GetPaletteEffect());
-        player.DrawSprite(spriteBatch, tru_loc);
+        player.DrawSprite(spriteBatch, camera);
         spriteBatch.End();
 
         foreach (BossAttacks2 obj in attacks.Where((ob) => !ob.DrawsOnTop()))
@@ -333,7 +333,7 @@ sealed class BattleScene : ModeBase
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend,
                 SamplerState.PointClamp, null, null, EffectCache.GetPaletteEffect());
             obj.DrawPaletted(spriteBatch, EffectCache.GetPaletteEffect());
-            obj.DrawSprite(spriteBatch, tru_loc);
+            obj.DrawSprite(spriteBatch, camera);
             spriteBatch.End();
         }
 
@@ -341,7 +341,7 @@ sealed class BattleScene : ModeBase
         spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend,
             SamplerState.PointClamp, null, null, EffectCache.GetPaletteEffect());
         player.DrawPaletted(spriteBatch, EffectCache.GetPaletteEffect());
-        player.DrawSprite(spriteBatch, tru_loc);
+        player.DrawSprite(spriteBatch, camera);
         spriteBatch.End();
 
         foreach (BossAttacks2 obj in attacks.Where((ob) => ob.DrawsOnTop()))
@@ -350,7 +350,7 @@ sealed class BattleScene : ModeBase
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend,
                 SamplerState.PointClamp, null, null, EffectCache.GetPaletteEffect());
             obj.DrawPaletted(spriteBatch, EffectCache.GetPaletteEffect());
-            obj.DrawSprite(spriteBatch, tru_loc);
+            obj.DrawSprite(spriteBatch, camera);
             spriteBatch.End();
         }
     }

@@ -3,11 +3,11 @@ using Microsoft.Xna.Framework.Graphics;
 
 class AnimatedBanner : BossPresentation {
     int blink = 0;
-    Texture2D egisTexture;
+    Texture2D lokiTexture;
 
     public AnimatedBanner() {
         Texture = ContentHolder.Content.Load<Texture2D>("Graphics/Pictures/P21_sky");
-        egisTexture = ContentHolder.Content.Load<Texture2D>("Graphics/Pictures/P21_Loki");
+        lokiTexture = ContentHolder.Content.Load<Texture2D>("Graphics/Pictures/P21_Loki");
     }
 
     public override void Update() {
@@ -17,7 +17,7 @@ class AnimatedBanner : BossPresentation {
     public override void Draw(SpriteBatch spriteBatch, Vector2 offset) {
         Vector2 center = new Vector2(240f, 270f);
         spriteBatch.Draw(Texture, Vector2.Zero, new Rectangle(1568, 1778, 480, 270), Color.White, 0.0f, Vector2.Zero, 1.0f, SpriteEffects.None, 0f);
-        spriteBatch.Draw(egisTexture, Vector2Extensions.TruncateComponents(center + offset / new Vector2(3f, 8f)), new Rectangle(0, 0, 2048, 320), Color.White, 0.0f, new Vector2(1024, 320), Vector2.One, SpriteEffects.None, 0f);
+        spriteBatch.Draw(lokiTexture, Vector2Extensions.TruncateComponents(center + offset / new Vector2(3f, 8f)), new Rectangle(0, 0, 2048, 320), Color.White, 0.0f, new Vector2(1024, 320), Vector2.One, SpriteEffects.None, 0f);
         spriteBatch.Draw(Texture, Vector2Extensions.TruncateComponents(center + offset / new Vector2(1.5f, 1.25f)), new Rectangle(0, 216, 1400, 480), Color.White, 0.0f, new Vector2(1200, 400), Vector2.One, SpriteEffects.None, 0f);
         spriteBatch.Draw(Texture, Vector2Extensions.TruncateComponents(center + offset / new Vector2(1.5f, 1.25f)), new Rectangle(0, 616, 1000, 400), Color.White, 0.0f, new Vector2(-200, 400), Vector2.One, SpriteEffects.None, 0f);
         spriteBatch.Draw(Texture, Vector2Extensions.TruncateComponents(center + offset / new Vector2(1.175f, 1.0625f)), new Rectangle(0, 1736, 1000, 280), Color.White, 0.0f, new Vector2(1200, 280), Vector2.One, SpriteEffects.None, 0f);
@@ -27,16 +27,16 @@ class AnimatedBanner : BossPresentation {
         Vector2 blinkPos = Vector2Extensions.TruncateComponents(center + offset / new Vector2(1.0625f, 1f));
         if (blink < 24 && blink % 6 < 4) {
             if (blink < 6) {
-                spriteBatch.Draw(egisTexture, blinkPos, new Rectangle(0, 320, 2048, 200), Color.White, 0.0f, new Vector2(1200, 300), Vector2.One, SpriteEffects.None, 0f);
-                spriteBatch.Draw(egisTexture, blinkPos, new Rectangle(0, 520, 352, 200), Color.White, 0.0f, new Vector2(-848, 300), Vector2.One, SpriteEffects.None, 0f);
+                spriteBatch.Draw(lokiTexture, blinkPos, new Rectangle(0, 320, 2048, 200), Color.White, 0.0f, new Vector2(1200, 300), Vector2.One, SpriteEffects.None, 0f);
+                spriteBatch.Draw(lokiTexture, blinkPos, new Rectangle(0, 520, 352, 200), Color.White, 0.0f, new Vector2(-848, 300), Vector2.One, SpriteEffects.None, 0f);
             } else if (blink - 6 < 6) {
-                spriteBatch.Draw(egisTexture, blinkPos, new Rectangle(0, 840, 2048, 320), Color.White, 0.0f, new Vector2(1200, 420), Vector2.One, SpriteEffects.None, 0f);
-                spriteBatch.Draw(egisTexture, blinkPos, new Rectangle(352, 520, 352, 320), Color.White, 0.0f, new Vector2(-848, 420), Vector2.One, SpriteEffects.None, 0f);
+                spriteBatch.Draw(lokiTexture, blinkPos, new Rectangle(0, 840, 2048, 320), Color.White, 0.0f, new Vector2(1200, 420), Vector2.One, SpriteEffects.None, 0f);
+                spriteBatch.Draw(lokiTexture, blinkPos, new Rectangle(352, 520, 352, 320), Color.White, 0.0f, new Vector2(-848, 420), Vector2.One, SpriteEffects.None, 0f);
             } else if (blink - 12 < 6) {
-                spriteBatch.Draw(egisTexture, blinkPos, new Rectangle(0, 1160, 2048, 236), Color.White, 0.0f, new Vector2(1200, 336), Vector2.One, SpriteEffects.None, 0f);
-                spriteBatch.Draw(egisTexture, blinkPos, new Rectangle(704, 520, 352, 236), Color.White, 0.0f, new Vector2(-848, 336), Vector2.One, SpriteEffects.None, 0f);
+                spriteBatch.Draw(lokiTexture, blinkPos, new Rectangle(0, 1160, 2048, 236), Color.White, 0.0f, new Vector2(1200, 336), Vector2.One, SpriteEffects.None, 0f);
+                spriteBatch.Draw(lokiTexture, blinkPos, new Rectangle(704, 520, 352, 236), Color.White, 0.0f, new Vector2(-848, 336), Vector2.One, SpriteEffects.None, 0f);
             } else {
-                spriteBatch.Draw(egisTexture, blinkPos, new Rectangle(0, 1396, 2048, 260), Color.White, 0.0f, new Vector2(1200, 360), Vector2.One, SpriteEffects.None, 0f);
+                spriteBatch.Draw(lokiTexture, blinkPos, new Rectangle(0, 1396, 2048, 260), Color.White, 0.0f, new Vector2(1200, 360), Vector2.One, SpriteEffects.None, 0f);
             }
         }
         //Foreground

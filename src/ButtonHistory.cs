@@ -1,8 +1,6 @@
-using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Content;
 using Boss_Fighter;
 
 internal sealed class ButtonHistory

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -7,38 +6,37 @@ using YetiLibrary;
 sealed class CharacterIntroScene : ModeBase
 {
     int timer = 0;
-    Sprite supplement;
+    Sprite portrait;
 
     public CharacterIntroScene()
     {
         defaultLabel = ResourceLookup.Get(-1626429595);
-        supplement = new Sprite();
+        portrait = new Sprite();
         switch (ContentHolder.Progress.GetCurrentBoss())
         {
             case BossType.Ramiel:
-                supplement.texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626431198));
+                portrait.texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626431198));
                 break;
             case BossType.Metatron:
-                supplement.texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626431231));
+                portrait.texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626431231));
                 break;
             case BossType.Uriel:
-                supplement.texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626431004));
+                portrait.texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626431004));
                 break;
         }
-        supplement.loc = new Vector2(0, -30);
-        supplement.opacity = 0;
+        portrait.loc = new Vector2(0, -30);
+        portrait.opacity = 0;
     }
 
     public override void update_bg()
     {
         if (HandleSoftReset())
             return;
-        int temp = timer;
-        switch (temp)
+        switch (timer)
         {
             case 60:
                 ContentHolder.GetAudio().play_se(ResourceLookup.Get(-1626430087), ResourceLookup.Get(-1626431029));
-                supplement.opacity = 255;
+                portrait.opacity = 255;
                 break;
             case 64:
             case 65:
@@ -50,7 +48,7 @@ sealed class CharacterIntroScene : ModeBase
             case 71:
             case 72:
             case 73:
-                supplement.opacity = (73 - timer) * 255 / 10;
+                portrait.opacity = (73 - timer) * 255 / 10;
                 break;
             case 180:
                 SetPending(ResourceLookup.Get(-1626429620), new object[] { 1, ContentHolder.Progress.GetCurrentBoss() });
@@ -65,7 +63,7 @@ sealed class CharacterIntroScene : ModeBase
         graphics.SetRenderTarget(rt[0]);
         graphics.Clear(Color.Transparent);
         spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
-        supplement.draw(spriteBatch);
+        portrait.draw(spriteBatch);
         spriteBatch.End();
     }
 }

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using FEXNA_Library;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
 
 class Combatant {
     public int Id;

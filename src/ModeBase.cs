@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 
-using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
-using FEXNA;
-using FEXNA_Library;
 using YetiLibrary;
 
 class ModeBase

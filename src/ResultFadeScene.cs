@@ -9,14 +9,14 @@ using YetiLibrary;
 sealed class ResultFadeScene : ModeBase
 {
     int timer = 0;
-    Sprite win;
+    Sprite result;
 
     public ResultFadeScene()
     {
         defaultLabel = ResourceLookup.Get(-1626430284);
-        win = new Sprite();
-        win.texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626431142));
-        win.opacity = 0;
+        result = new Sprite();
+        result.texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626431142));
+        result.opacity = 0;
     }
 
     public override void update_bg()
@@ -26,9 +26,9 @@ sealed class ResultFadeScene : ModeBase
         if (timer >= 30 && timer < 540 && Input.triggered(Inputs.Start))
             timer = 540;
         if (timer >= 30 && timer < 90)
-            win.opacity = (timer - 30) * 255 / 60;
+            result.opacity = (timer - 30) * 255 / 60;
         if (timer >= 540 && timer <= 600)
-            win.opacity = (600 - timer) * 255 / 60;
+            result.opacity = (600 - timer) * 255 / 60;
         if (timer == 630)
             SetPending(ResourceLookup.Get(-1626430322), null);
         timer++;
@@ -40,7 +40,7 @@ sealed class ResultFadeScene : ModeBase
         graphics.SetRenderTarget(rt[0]);
         graphics.Clear(Color.Transparent);
         spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
-        win.draw(spriteBatch);
+        result.draw(spriteBatch);
         spriteBatch.End();
     }
 }

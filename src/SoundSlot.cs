@@ -1,11 +1,11 @@
 using MonoGame.Framework.Audio;
 
 struct SoundSlot {
-    public bool Enabled;
+    public bool DisposeEffect;
     public SoundEffect Effect;
     public SoundEffectInstance Instance;
 
-    public SoundSlot(bool enabled, SoundEffect effect, SoundEffectInstance instance) {
-        Enabled = enabled; Effect = effect; Instance = instance;
+    public SoundSlot(bool dispose_effect, SoundEffect effect, SoundEffectInstance instance) {
+        DisposeEffect = dispose_effect; Effect = effect; Instance = instance;
     }
 }

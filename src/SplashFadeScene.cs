@@ -9,14 +9,14 @@ using YetiLibrary;
 sealed class SplashFadeScene : ModeBase
 {
     int timer = 0;
-    Sprite udn;
+    Sprite ending;
 
     public SplashFadeScene()
     {
         defaultLabel = ResourceLookup.Get(-1626430302);
-        udn = new Sprite();
-        udn.texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626431110));
-        udn.opacity = 0;
+        ending = new Sprite();
+        ending.texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626431110));
+        ending.opacity = 0;
     }
 
     public override void update_bg()
@@ -27,9 +27,9 @@ sealed class SplashFadeScene : ModeBase
             timer = 540;
         // Fade in.
         if (timer >= 30 && timer < 90)
-            udn.opacity = (timer - 30) * 255 / 60;
+            ending.opacity = (timer - 30) * 255 / 60;
         if (timer >= 540 && timer <= 600)
-            udn.opacity = (600 - timer) * 255 / 60;
+            ending.opacity = (600 - timer) * 255 / 60;
         if (timer == 630)
             SetPending(ResourceLookup.Get(-1626430322), null);
         timer++;
@@ -41,7 +41,7 @@ sealed class SplashFadeScene : ModeBase
         graphics.SetRenderTarget(rt[0]);
         graphics.Clear(Color.Transparent);
         spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
-        udn.draw(spriteBatch);
+        ending.draw(spriteBatch);
         spriteBatch.End();
     }
 }

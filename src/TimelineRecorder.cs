@@ -3,11 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
-using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using FEXNA;
-using FEXNA_Library;
 using YetiLibrary;
 
 sealed class TimelineRecorder

@@ -7,17 +7,17 @@ using YetiLibrary;
 sealed class TitleScene : ModeBase
 {
     int timer = 0;
-    int timer_2;
+    int pulse_timer;
     bool hasTransitioned;
-    Sprite tru_title, quote, has_cleared, thin_line;
+    Sprite title, quote, press_start, fade;
 
     public TitleScene()
     {
         defaultLabel = ResourceLookup.Get(-1626429573);
-        tru_title = new Sprite();
+        title = new Sprite();
         quote = new Sprite();
-        has_cleared = new Sprite();
-        thin_line = new Sprite();
+        press_start = new Sprite();
+        fade = new Sprite();
         LoadTitleSprites();
         ContentHolder.GetAudio().play_bgm(ResourceLookup.Get(-1626430205));
     }
@@ -25,13 +25,13 @@ sealed class TitleScene : ModeBase
     static Random rand = new Random();
     protected void LoadTitleSprites()
     {
-        tru_title.texture = ContentHolder.Content.Load<Texture2D>(String.Format(ResourceLookup.Get(-1626431041), rand.Next(3) + 1));
+        title.texture = ContentHolder.Content.Load<Texture2D>(String.Format(ResourceLookup.Get(-1626431041), rand.Next(3) + 1));
         quote.texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626431076));
-        has_cleared.texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626431362));
-        has_cleared.opacity = 0;
-        thin_line.texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626430177));
-        thin_line.dest_rect = new Rectangle?(new Rectangle(0, 0, 480, 270));
-        thin_line.tint = new Color(0, 0, 0, 255);
+        press_start.texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626431362));
+        press_start.opacity = 0;
+        fade.texture = ContentHolder.Content.Load<Texture2D>(ResourceLookup.Get(-1626430177));
+        fade.dest_rect = new Rectangle?(new Rectangle(0, 0, 480, 270));
+        fade.tint = new Color(0, 0, 0, 255);
     }
     public override void update_bg()
     {
@@ -39,7 +39,7 @@ sealed class TitleScene : ModeBase
             return;
         if (hasTransitioned)
         {
-            has_cleared.opacity = ((timer % 30) < 15) ? 255 : 0;
+            press_start.opacity = ((timer % 30) < 15) ? 255 : 0;
             if (timer >= 120)
                 SetPending(ResourceLookup.Get(-1626429595), new object[] { 1 });
             else
@@ -47,19 +47,19 @@ sealed class TitleScene : ModeBase
                 if (timer == 90)
                     ContentHolder.GetAudio().bgm_fade(30);
                 if (timer > 90)
-                    thin_line.tint.A = (byte)((timer - 90) * 255 / 30);
+                    fade.tint.A = (byte)((timer - 90) * 255 / 30);
                 timer++;
             }
         }
         else if (timer < 60)
         {
             timer++;
-            thin_line.tint.A = (byte)(255 - 255 * timer / 60);
+            fade.tint.A = (byte)(255 - 255 * timer / 60);
         }
         else
         {
-            timer_2 = (timer_2 + 1) % 90;
-            has_cleared.opacity = ((timer_2 > 45) ? 90 - timer_2 : timer_2) * 255 / 45;
+            pulse_timer = (pulse_timer + 1) % 90;
+            press_start.opacity = ((pulse_timer > 45) ? 90 - pulse_timer : pulse_timer) * 255 / 45;
             if (timer >= -30 && Input.triggered(Inputs.Start))
             {
                 ContentHolder.GetAudio().play_se(ResourceLookup.Get(-1626430087), ResourceLookup.Get(-1626431399));
@@ -76,10 +76,10 @@ sealed class TitleScene : ModeBase
         graphics.SetRenderTarget(rt[0]);
         graphics.Clear(Color.Transparent);
         spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
-        tru_title.draw(spriteBatch);
+        title.draw(spriteBatch);
         quote.draw(spriteBatch);
-        has_cleared.draw(spriteBatch);
-        thin_line.draw(spriteBatch);
+        press_start.draw(spriteBatch);
+        fade.draw(spriteBatch);
         spriteBatch.End();
     }
 }
