@@ -3,36 +3,36 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using FEXNA_Library;
 
-// Runs one animation a tick at a time: x is the frame, y the tick within it, jump_timer the ticks left to run
-// counting the current one; paused once an animation that does not loop has run them all, holding its last tick.
+// Runs one animation a tick at a time, ticks_left counting the current one; finished once an animation that does
+// not loop has run them all, holding its last tick.
 partial class AnimationModifierTracker {
     Battle_Animation_Data GetAnimation() { return ContentHolder.GetAnimation(animation_id); }
     void SetAnimationModifiers() {
-        paused = false;
+        finished = false;
         animation_modifier = new List<Battle_Animtion_Modifier>();
     }
 
     public void Update() {
-        if (paused)
+        if (finished)
             return;
         Battle_Animation_Data animation = GetAnimation();
-        if (--jump_timer == 0) {
-            paused = !animation.loop;
-            if (paused)
+        if (--ticks_left == 0) {
+            finished = !animation.loop;
+            if (finished)
                 return;
-            jump_timer = animation.duration + 1;
-            x = y = 0;
+            ticks_left = animation.duration + 1;
+            frame_index = tick = 0;
         }
-        else if (++y == animation.frames[x].time) {
-            x++;
-            y = 0;
+        else if (++tick == animation.frames[frame_index].time) {
+            frame_index++;
+            tick = 0;
         }
-        foreach (string sound in animation.frames[x].GetSoundsByKey(y))
+        foreach (string sound in animation.frames[frame_index].GetSoundsByKey(tick))
             ContentHolder.GetAudio().play_se("Battle", sound);
     }
-    public bool IsFinished() { return paused; }
-    public int FrameIndex() { return x; }
-    public int FrameTick() { return y; }
+    public bool IsFinished() { return finished; }
+    public int FrameIndex() { return frame_index; }
+    public int FrameTick() { return tick; }
 
     // Turns an image of every frame by value degrees, in place of the last such tween
     public void SetTween(Frame_Tween_Types type, int image, float value) {
@@ -51,10 +51,10 @@ partial class AnimationModifierTracker {
     }
     void Draw(SpriteBatch sprite_batch, Texture2D texture, Vector2 loc, bool flip, Frame_Data frame_data, Color color) {
         Battle_Animation_Data animation = GetAnimation().Modified(animation_modifier);
-        Battle_Frame_Data frame = animation.frames[x];
-        frame.DrawLowerFrames(texture, frame_data, sprite_batch, animation, animation_id, x, loc,
+        Battle_Frame_Data frame = animation.frames[frame_index];
+        frame.DrawLowerFrames(texture, frame_data, sprite_batch, animation, animation_id, frame_index, loc,
             Matrix.Identity, Vector2.Zero, Vector2.One, flip, false, 255, 0, color);
-        frame.DrawUpperFrames(texture, frame_data, sprite_batch, animation, animation_id, x, loc,
+        frame.DrawUpperFrames(texture, frame_data, sprite_batch, animation, animation_id, frame_index, loc,
             Matrix.Identity, Vector2.Zero, Vector2.One, flip, false, 255, 0, color);
     }
 }
