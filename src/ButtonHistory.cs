@@ -27,9 +27,8 @@ internal sealed class ButtonHistory
         foreach (Training_Inputs current_training_input in
             EnumHelper.GetEnumValues(typeof(Training_Inputs)))
         {
-            Training_Inputs global_var = (Training_Inputs)current_training_input;
             bool add_input = false;
-            switch ((Training_Inputs)current_training_input)
+            switch (current_training_input)
             {
                 case Training_Inputs.Down:
                     if ((state.IsTriggered(Buttons.Down) && !state.IsHeld(Buttons.Left) && !state.IsHeld(Buttons.Right)) ||
@@ -119,7 +118,7 @@ internal sealed class ButtonHistory
             }
 
             if (add_input) {
-                new_inputs.Add(new YetiLibrary.Button_Icon((int)global_var,
+                new_inputs.Add(new YetiLibrary.Button_Icon((int)current_training_input,
                 ContentHolder.Content.Load<Texture2D>("Menu/Battle_UI/training_input_icons")));
                 new_inputs[new_inputs.Count - 1].loc = new Vector2(464,
                     270 - (new_inputs.Count + 1) * 16);
