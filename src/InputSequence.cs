@@ -43,12 +43,12 @@ class InputSequence {
         string[] parts = text.Split('+');
         bool friendly = false;
         for (int i = 0; i < parts.Length; i++) {
-            bool ignore_contradictions = false, hold = false, enemy = false;
+            bool ignore_contradictions = false, hold = false, release = false;
             int buffer_threshold = 0;
-            while (ParseModifiers(ref parts[i], ref ignore_contradictions, ref hold, ref enemy, ref friendly, ref buffer_threshold)) {
+            while (ParseModifiers(ref parts[i], ref ignore_contradictions, ref hold, ref release, ref friendly, ref buffer_threshold)) {
             }
             buttons.Clear();
-            AppendButtons(buttons, input, ignore_contradictions, hold, enemy, is_moving_backwards, parts[i], ref success);
+            AppendButtons(buttons, input, ignore_contradictions, hold, release, is_moving_backwards, parts[i], ref success);
             if (success) {
                 foreach (Buttons b in buttons) {
                     success &= input.FramesHeld(b) >= buffer_threshold;
@@ -72,7 +72,7 @@ class InputSequence {
         }
     }
     // Returns true to do it again
-    protected bool ParseModifiers(ref string s, ref bool ignore_contradictions, ref bool hold, ref bool enemy, ref bool friendly, ref int thresh) {
+    protected bool ParseModifiers(ref string s, ref bool ignore_contradictions, ref bool hold, ref bool release, ref bool friendly, ref int thresh) {
         if (s.Length == 0) {
             return false;
         }
@@ -88,9 +88,9 @@ class InputSequence {
             s = s.Substring(1, s.Length - 1);
             return true;
         }
-        // Enemy
+        // Release
         if (s[0] == '~') {
-            enemy = true;
+            release = true;
             s = s.Substring(1, s.Length - 1);
             return true;
         }
@@ -102,101 +102,101 @@ class InputSequence {
         }
         return false;
     }
-    protected void AppendButtons(List<Buttons> buttons, InputState input, bool ignore_contradictions, bool hold, bool enemy, bool is_moving_backwards, string text, ref bool success) {
+    protected void AppendButtons(List<Buttons> buttons, InputState input, bool ignore_contradictions, bool hold, bool release, bool is_moving_backwards, string text, ref bool success) {
         switch (text) {
             case "D": {
                 buttons.Add(Buttons.Down);
-                success &= IsButtonPressed(Buttons.Down, input, ignore_contradictions, hold, enemy);
+                success &= IsButtonPressed(Buttons.Down, input, ignore_contradictions, hold, release);
                 break; }
             case "L": {
                 buttons.Add(Buttons.Left);
-                success &= IsButtonPressed(Buttons.Left, input, ignore_contradictions, hold, enemy);
+                success &= IsButtonPressed(Buttons.Left, input, ignore_contradictions, hold, release);
                 break; }
             case "R": {
                 buttons.Add(Buttons.Right);
-                success &= IsButtonPressed(Buttons.Right, input, ignore_contradictions, hold, enemy);
+                success &= IsButtonPressed(Buttons.Right, input, ignore_contradictions, hold, release);
                 break; }
             case "U": {
                 buttons.Add(Buttons.Up);
-                success &= IsButtonPressed(Buttons.Up, input, ignore_contradictions, hold, enemy);
+                success &= IsButtonPressed(Buttons.Up, input, ignore_contradictions, hold, release);
                 break; }
             case "DL": {
                 buttons.Add(Buttons.Down); buttons.Add(Buttons.Left);
-                success &= IsChordPressed(Buttons.Down, Buttons.Left, input, hold, enemy);
+                success &= IsChordPressed(Buttons.Down, Buttons.Left, input, hold, release);
                 break; }
             case "DR": {
                 buttons.Add(Buttons.Down); buttons.Add(Buttons.Right);
-                success &= IsChordPressed(Buttons.Down, Buttons.Right, input, hold, enemy);
+                success &= IsChordPressed(Buttons.Down, Buttons.Right, input, hold, release);
                 break; }
             case "UL": {
                 buttons.Add(Buttons.Up); buttons.Add(Buttons.Left);
-                success &= IsChordPressed(Buttons.Up, Buttons.Left, input, hold, enemy);
+                success &= IsChordPressed(Buttons.Up, Buttons.Left, input, hold, release);
                 break; }
             case "UR": {
                 buttons.Add(Buttons.Up); buttons.Add(Buttons.Right);
-                success &= IsChordPressed(Buttons.Up, Buttons.Right, input, hold, enemy);
+                success &= IsChordPressed(Buttons.Up, Buttons.Right, input, hold, release);
                 break; }
             case "F": {
                 buttons.Add(is_moving_backwards ? Buttons.Left : Buttons.Right);
-                success &= IsButtonPressed(is_moving_backwards ? Buttons.Left : Buttons.Right, input, ignore_contradictions, hold, enemy);
+                success &= IsButtonPressed(is_moving_backwards ? Buttons.Left : Buttons.Right, input, ignore_contradictions, hold, release);
                 break; }
             case "B": {
                 buttons.Add(!is_moving_backwards ? Buttons.Left : Buttons.Right);
-                success &= IsButtonPressed(!is_moving_backwards ? Buttons.Left : Buttons.Right, input, ignore_contradictions, hold, enemy);
+                success &= IsButtonPressed(!is_moving_backwards ? Buttons.Left : Buttons.Right, input, ignore_contradictions, hold, release);
                 break; }
             case "DF": {
                 buttons.Add(Buttons.Down); buttons.Add(is_moving_backwards ? Buttons.Left : Buttons.Right);
-                success &= IsChordPressed(Buttons.Down, is_moving_backwards ? Buttons.Left : Buttons.Right, input, hold, enemy);
+                success &= IsChordPressed(Buttons.Down, is_moving_backwards ? Buttons.Left : Buttons.Right, input, hold, release);
                 break; }
             case "DB": {
                 buttons.Add(Buttons.Down); buttons.Add(!is_moving_backwards ? Buttons.Left : Buttons.Right);
-                success &= IsChordPressed(Buttons.Down, !is_moving_backwards ? Buttons.Left : Buttons.Right, input, hold, enemy);
+                success &= IsChordPressed(Buttons.Down, !is_moving_backwards ? Buttons.Left : Buttons.Right, input, hold, release);
                 break; }
             case "UF": {
                 buttons.Add(Buttons.Up); buttons.Add(is_moving_backwards ? Buttons.Left : Buttons.Right);
-                success &= IsChordPressed(Buttons.Up, is_moving_backwards ? Buttons.Left : Buttons.Right, input, hold, enemy);
+                success &= IsChordPressed(Buttons.Up, is_moving_backwards ? Buttons.Left : Buttons.Right, input, hold, release);
                 break; }
             case "UB": {
                 buttons.Add(Buttons.Up); buttons.Add(!is_moving_backwards ? Buttons.Left : Buttons.Right);
-                success &= IsChordPressed(Buttons.Up, !is_moving_backwards ? Buttons.Left : Buttons.Right, input, hold, enemy);
+                success &= IsChordPressed(Buttons.Up, !is_moving_backwards ? Buttons.Left : Buttons.Right, input, hold, release);
                 break; }
             case "Atk": {
                 buttons.Add(Buttons.Basic_Attack);
                 success &= hold ? input.IsHeld(Buttons.Basic_Attack) :
-                    enemy ? input.IsReleased(Buttons.Basic_Attack) :
+                    release ? input.IsReleased(Buttons.Basic_Attack) :
                     input.IsTriggered(Buttons.Basic_Attack); break; }
             case "Mob": {
                 buttons.Add(Buttons.Mobility);
                 success &= hold ? input.IsHeld(Buttons.Mobility) :
-                    enemy ? input.IsReleased(Buttons.Mobility) :
+                    release ? input.IsReleased(Buttons.Mobility) :
                     input.IsTriggered(Buttons.Mobility); break; }
             case "Tac": {
                 buttons.Add(Buttons.Tactical);
                 success &= hold ? input.IsHeld(Buttons.Tactical) :
-                    enemy ? input.IsReleased(Buttons.Tactical) :
+                    release ? input.IsReleased(Buttons.Tactical) :
                     input.IsTriggered(Buttons.Tactical); break; }
             case "Jmp": {
                 buttons.Add(Buttons.Jump);
                 success &= hold ? input.IsHeld(Buttons.Jump) :
-                    enemy ? input.IsReleased(Buttons.Jump) :
+                    release ? input.IsReleased(Buttons.Jump) :
                     input.IsTriggered(Buttons.Jump); break; }
             case "Grd": {
                 buttons.Add(Buttons.Guard);
                 success &= hold ? input.IsHeld(Buttons.Guard) :
-                    enemy ? input.IsReleased(Buttons.Guard) :
+                    release ? input.IsReleased(Buttons.Guard) :
                     input.IsTriggered(Buttons.Guard); break; }
             case "Tnt": {
                 buttons.Add(Buttons.Taunt);
                 success &= hold ? input.IsHeld(Buttons.Taunt) :
-                    enemy ? input.IsReleased(Buttons.Taunt) :
+                    release ? input.IsReleased(Buttons.Taunt) :
                     input.IsTriggered(Buttons.Taunt); break; }
         }
     }
-    protected bool IsButtonPressed(Buttons button, InputState input, bool ignore_contradictions, bool hold, bool enemy) {
+    protected bool IsButtonPressed(Buttons button, InputState input, bool ignore_contradictions, bool hold, bool release) {
         if (ignore_contradictions) {
             if (hold) {
                 return input.IsHeld(button);
-            } else if (enemy) {
+            } else if (release) {
                 return input.IsReleased(button);
             }
             return input.IsTriggered(button);
@@ -205,7 +205,7 @@ class InputSequence {
             return input.IsHeld(button) &&
                 !input.IsHeld(button_contradictions[button][0]) &&
                 !input.IsHeld(button_contradictions[button][1]);
-        } else if (enemy) {
+        } else if (release) {
             return (input.IsReleased(button) &&
                 !input.IsHeld(button_contradictions[button][0]) &&
                 !input.IsHeld(button_contradictions[button][1])) ||
@@ -220,11 +220,11 @@ class InputSequence {
             ((input.IsReleased(button_contradictions[button][0]) && !input.IsHeld(button_contradictions[button][1])) ||
             (!input.IsHeld(button_contradictions[button][0]) && input.IsReleased(button_contradictions[button][1]))));
     }
-    protected bool IsChordPressed(Buttons button, Buttons button2, InputState input, bool hold, bool enemy) {
+    protected bool IsChordPressed(Buttons button, Buttons button2, InputState input, bool hold, bool release) {
         if (hold) {
             return input.IsHeld(button) && input.IsHeld(button2);
         }
-        if (enemy) {
+        if (release) {
             if ((input.IsReleased(button) && input.IsReleased(button2)) ||
                 (input.IsReleased(button) && input.IsHeld(button2)) ||
                 (input.IsHeld(button) && input.IsReleased(button2))) {
