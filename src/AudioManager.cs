@@ -331,6 +331,7 @@ public sealed class AudioManager {
         }
         catch (FileNotFoundException)
         {
+            reader.Dispose();
             reader = null;
             starting_point = 0;
             loop_start = -1;
@@ -820,6 +821,7 @@ public sealed class AudioManager {
             }
             catch (FileNotFoundException)
             {
+                record_reader.Dispose();
                 throw;
             }
             record_reader.Dispose();

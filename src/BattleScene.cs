@@ -151,7 +151,7 @@ sealed class BattleScene : ModeBase
                     AddEntity(obj);
                     obj.UpdateFrame();
                 }
-                Entity.SetEntitySet(new HashSet<Entity>());
+                Entity.SetEntitySet(spawned);
             }
             Entity.SetEntitySet(null);
 
